@@ -112,7 +112,7 @@ public class ParseController : MonoBehaviour {
 		Save(obj, null, null, true, 1);
 	}
 
-	public void Save(ParseObject obj, string successLog, string failMessage, bool kickUserOut, int retryAttempts) {
+	public void Save(ParseObject obj, string successLog, string failMessage, bool kickUserOut, int retryAttempts = 1) {
 		obj.SaveAsync().ContinueWith(t => {
 			if (t.IsFaulted) {
 				
@@ -141,7 +141,7 @@ public class ParseController : MonoBehaviour {
 		});
 	}
 
-	public void CallCloudFunction(string functionName, Dictionary<string, object> paramDict, System.Action<ParseObject> successCallback, System.Action<string> failureCallback, int retryAttempts){
+	public void CallCloudFunction(string functionName, Dictionary<string, object> paramDict, System.Action<ParseObject> successCallback, System.Action<string> failureCallback = null, int retryAttempts = 1){
 		ParseCloud.CallFunctionAsync<ParseObject>(functionName, paramDict).ContinueWith(t => {
 			if (t.IsFaulted) {
 				if(retryAttempts > 0){
@@ -167,9 +167,40 @@ public class ParseController : MonoBehaviour {
 		});
 	}
 
-	public IEnumerator BackdoorLogin(System.Action callback) {
+	/// <summary>
+	/// Logs in with the saved login, as SplashController.AllowLogin does, and fetches the current
+	/// hero before running the callback: the path a screen opened directly takes.
+	/// </summary>
+	public IEnumerator BackdoorLogin(System.Action callback = null) {
 
 		yield return new WaitForSeconds(1);
+		bool done = false;
+		ParseUser.LogInAsync(CryptoPlayerPrefs.GetString("USER_PREF_USERNAME", null), CryptoPlayerPrefs.GetString("USER_PREF_PASSWORD", null)).ContinueWith(t => {
+			if (t.IsFaulted) {
+				GameController.ForceLoginFromTaskError(t, "LOGIN ERROR");
+				return;
+			}
+			Loom.QueueOnMainThread(()=>{
+				currentUser = (ParseBarcodeWarsUser)t.Result;
+				syncManager.UpdateUserFromCachedIfAvailable(currentUser);
+				ParseUserHero hero = currentUser.CurrentUserHeroPointer;
+				if (hero == null) {
+					done = true;
+					return;
+				}
+				hero.FetchAsync().ContinueWith(heroTask => Loom.QueueOnMainThread(()=>{
+					syncManager.UpdateHeroFromCachedIfAvailable(hero);
+					currentUserHero = hero;
+					done = true;
+				}));
+			});
+		});
+		while (!done) {
+			yield return null;
+		}
+		if (callback != null) {
+			callback();
+		}
 	}
 
 	public void UpdateCurrentUserHero(ParseUserHero hero){
@@ -256,7 +287,7 @@ public class ParseController : MonoBehaviour {
 		}
 	}
 
-	public IEnumerator LoadBaseSkills(System.Action callback){
+	public IEnumerator LoadBaseSkills(System.Action callback = null){
 		
 		if(baseSkills == null){
 			ParseQuery<ParseBaseSkill> heroQuery = new ParseQuery<ParseBaseSkill>("BaseSkill");
@@ -312,7 +343,7 @@ public class ParseController : MonoBehaviour {
 		}
 	}
 
-	public IEnumerator LoadUserSkills(System.Action callback){
+	public IEnumerator LoadUserSkills(System.Action callback = null){
 
 		if(userSkills == null){
 			ParseRelation<ParseUserSkill> relation = currentUser.GetRelation<ParseUserSkill>("userSkills");
@@ -352,7 +383,7 @@ public class ParseController : MonoBehaviour {
 		}
 	}
 
-	public IEnumerator LoadFoundBarcodeMonsters(System.Action callback){
+	public IEnumerator LoadFoundBarcodeMonsters(System.Action callback = null){
 
 		if(foundBarcodeMonsters == null){
 			ParseRelation<ParseBarcodeMonster> relation = currentUser.GetRelation<ParseBarcodeMonster>("foundBarcodeMonsters");

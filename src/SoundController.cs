@@ -45,7 +45,7 @@ public class SoundController : MonoBehaviour
         set
         {
             this._targetMusicVolume = value;
-            PlayerPrefs.SetFloat("USER_PREF_MUSIC_VOLUME", value);
+            CryptoPlayerPrefs.SetFloat("USER_PREF_MUSIC_VOLUME", value);
         }
     }
 
@@ -58,7 +58,7 @@ public class SoundController : MonoBehaviour
         set
         {
             this._sfxVolume = value;
-            PlayerPrefs.SetFloat("USER_PREF_SFX_VOLUME", value);
+            CryptoPlayerPrefs.SetFloat("USER_PREF_SFX_VOLUME", value);
         }
     }
 

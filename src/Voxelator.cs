@@ -5,7 +5,7 @@ using UnityEngine;
 /// only where the box borders transparency or the image edge. It also builds two textured quads on
 /// FrontFace and BackFace.
 /// </summary>
-public class CleverVoxelator : MonoBehaviour {
+public class Voxelator : MonoBehaviour {
 
 	public GameObject EdgeMesh;
 	public GameObject FrontFace;
@@ -220,6 +220,19 @@ public class CleverVoxelator : MonoBehaviour {
 		// This keeps BuiltVertCount equal to FaceCount*6, so the colour range and vertex range
 		// line up.
 		BuiltVertCount = FaceCount*6;
+	}
+	
+	/// <summary>
+	/// Empties the model before a new image, or to leave an empty view: the three meshes, the
+	/// counters AddFace appends at and SourceImage.
+	/// </summary>
+	public void CleanReset() {
+		foreach (GameObject part in new GameObject[] { EdgeMesh, FrontFace, BackFace }) {
+			((MeshFilter)part.GetComponent(typeof(MeshFilter))).mesh = new Mesh();
+		}
+		FaceCount = 0;
+		BuiltVertCount = 0;
+		SourceImage = null;
 	}
 	
 	Color[] imagePixels () {
