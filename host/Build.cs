@@ -40,6 +40,7 @@ static class Build
 		foreach (FieldInfo f in c.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public))
 		{
 			if (f.GetValue(c) is UnityEngine.Object existing && existing != null) continue;
+			if (f.Name == "cacheSelectedButton") continue;
 			if (f.Name.EndsWith("Prefab")) f.SetValue(c, Prefabs.Get(f.Name));
 			else if (f.FieldType == typeof(GameObject)) f.SetValue(c, Child(c.gameObject, f.Name));
 			else if (typeof(Component).IsAssignableFrom(f.FieldType) && !f.FieldType.IsAbstract && !wiredByScene.Any(t => t.IsAssignableFrom(f.FieldType)))

@@ -49,9 +49,21 @@ public class GameHost
 		string[] words = line.Trim().Split(' ', 3, StringSplitOptions.RemoveEmptyEntries);
 		if (words.Length == 0) return Screen();
 		string arg = words.Length > 1 ? words[1] : null, rest = words.Length > 2 ? words[2] : string.Empty;
-		switch (words[0])
+		if (words[0] == "wait") Wait(float.Parse(arg, CultureInfo.InvariantCulture));
+		else if (words[0] == "quit") Quit = true;
+		else
 		{
-			case "tap": Tap(arg); break;
+			Engine.OnMainThread(() => Command(words[0], arg, rest));
+			Wait(SettleTime);
+		}
+		return Screen();
+	}
+
+	void Command(string command, string arg, string rest)
+	{
+		switch (command)
+		{
+			case "tap": Tap((arg + " " + rest).Trim()); break;
 			case "type":
 				UIInput input = Find(arg).GetComponent<UIInput>();
 				input.text = rest;
@@ -60,18 +72,14 @@ public class GameHost
 			case "slide": Find(arg).GetComponent<UISlider>().sliderValue = float.Parse(rest, CultureInfo.InvariantCulture); break;
 			case "key": Input.PressKey(KeyCode.Escape); break;
 			case "scan": EasyCodeScanner.codeInView = arg; break;
-			case "wait": Wait(float.Parse(arg, CultureInfo.InvariantCulture)); return Screen();
 			case "load": Application.LoadLevel(arg); break;
 			case "restart":
 				Engine.Quit();
 				Quit = false;
 				Launch();
 				break;
-			case "quit": Quit = true; return string.Empty;
-			default: return "unknown command: " + words[0] + "\n";
+			default: throw new ArgumentException("unknown command: " + command);
 		}
-		Wait(SettleTime);
-		return Screen();
 	}
 
 	void Tap(string name)

@@ -146,6 +146,7 @@ static class Scenes
 	{
 		BattleController c = Controller<BattleController>(root);
 		Handlers(c, "ButtonGoBackPressed");
+		c.FightIntroLabel.transform.parent = c.FightIntroPanel.transform;
 		c.player = Fighter(c, "player", true);
 		c.monster = Fighter(c, "monster", false);
 		c.player.EnemyFighter = c.monster;

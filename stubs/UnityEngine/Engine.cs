@@ -97,11 +97,17 @@ namespace UnityEngine
 		static void Call(MonoBehaviour mb, string method)
 		{
 			MethodInfo m = FindMethod(mb.GetType(), method);
-			if (m != null && m.GetParameters().Length == 0)
+			if (m != null && m.GetParameters().Length == 0) Invoke(mb, m, new object[0]);
+		}
+
+		/// <summary>As in Unity, an exception in a script is logged and the game goes on.</summary>
+		internal static void Invoke(MonoBehaviour mb, MethodInfo m, object[] args)
+		{
+			try
 			{
-				object result = m.Invoke(mb, null);
-				if (result is IEnumerator routine) mb.StartCoroutine(routine);
+				if (m.Invoke(mb, args) is IEnumerator routine) mb.StartCoroutine(routine);
 			}
+			catch (TargetInvocationException e) { Debug.LogError(e.InnerException); }
 		}
 
 		internal static void Awake(Component c)
@@ -131,7 +137,15 @@ namespace UnityEngine
 
 		static void Step(Routine r)
 		{
-			if (!r.body.MoveNext()) return;
+			try
+			{
+				if (!r.body.MoveNext()) return;
+			}
+			catch (Exception e)
+			{
+				Debug.LogError(e);
+				return;
+			}
 			r.waitingOn = r.body.Current;
 			if (r.waitingOn is WaitForSeconds w) r.resumeAt = Time.time + w.seconds;
 			if (!routines.Contains(r)) routines.Add(r);
@@ -148,11 +162,14 @@ namespace UnityEngine
 		/// One frame of dt game seconds: Start, Update, coroutines, then end-of-frame Destroy and level
 		/// load. Tasks the frame's code queued run off this thread and are waited for before returning.
 		/// </summary>
-		public static void Frame(float dt)
+		public static void Frame(float dt) { OnMainThread(() => RunFrame(dt)); }
+
+		/// <summary>Runs input the host delivers as the engine would, then waits for the tasks it queued.</summary>
+		public static void OnMainThread(Action action)
 		{
-			Task frame = new Task(() => RunFrame(dt));
-			frame.RunSynchronously(scheduler);
-			frame.GetAwaiter().GetResult();
+			Task work = new Task(action);
+			work.RunSynchronously(scheduler);
+			work.GetAwaiter().GetResult();
 			SpinWait.SpinUntil(() => scheduler.pending == 0, 10000);
 		}
 

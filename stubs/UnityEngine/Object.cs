@@ -120,8 +120,7 @@ namespace UnityEngine
 				received = true;
 				ParameterInfo[] ps = m.GetParameters();
 				object[] args = ps.Length == 0 ? new object[0] : new object[] { Engine.ConvertArg(value, ps[0].ParameterType) };
-				object result = m.Invoke(mb, args);
-				if (result is IEnumerator routine) mb.StartCoroutine(routine);
+				Engine.Invoke(mb, m, args);
 			}
 			if (!received) Debug.LogError("SendMessage " + methodName + " has no receiver!");
 		}
