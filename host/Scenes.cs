@@ -105,6 +105,9 @@ static class Scenes
 			UnityEngine.Object.DestroyImmediate(slot.SkillButton.gameObject);
 			slot.SkillButton = slot.gameObject.AddComponent<UIButton>();
 			held.SetValue(skills, slot.SkillButton);
+			FieldInfo label = typeof(UserHeroSkillsPanelController).GetField("skill" + i + "Label");
+			UnityEngine.Object.DestroyImmediate(((UILabel)label.GetValue(skills)).gameObject);
+			label.SetValue(skills, slot.SkillNameLabel);
 			slot.gameObject.name = "skill" + i + "Button";
 			Message(slot.gameObject, skills.gameObject, "SkillSlotSelected");
 			slot.SelectedBackground.gameObject.SetActive(false);

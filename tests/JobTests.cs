@@ -131,4 +131,91 @@ public class JobTests
 		settings.gameObject.SendMessage("RestorePurchasesPressed");
 		Assert.True(settings.restorePurchasesButton.isEnabled);
 	}
+
+	static Play AtHeroes(int gold)
+	{
+		Play p = new Play().WithHero();
+		Play.User.Gold = gold;
+		return p.Do("tap HeroesButton", "wait 1");
+	}
+
+	[Fact]
+	public void Job10_SelectingAHeroMakesItCurrentAndSavesItOnLeaving()
+	{
+		Play p = AtHeroes(600).Do("tap HireHeroButton", "wait 1", "tap 0001. rogue", "type HeroNameInput Shade", "tap CreateHeroButton", "wait 1",
+			"tap HomeButton", "wait 1", "tap HeroesButton", "wait 1");
+		Assert.Contains("item 0000. Shade (selected)\n  PTS:[00FF00]3", p.Screen);
+		Assert.Contains("item 0001. Bravo\n", p.Screen);
+		p.Do("tap 0001. Bravo");
+		Assert.Equal("Bravo", Play.Parse.currentUserHero.HeroName);
+		Assert.Contains("CLASS:[00FF00]FIGHTER[-] W/L", p.Screen);
+		p.Do("tap HomeButton", "wait 1");
+		Assert.Equal(Play.Parse.currentUserHero.ObjectId, Play.User.CurrentUserHeroPointer.ObjectId);
+		Assert.True(CryptoPlayerPrefs.HasKey(Play.User.ObjectId));
+	}
+
+	[Fact]
+	public void Job11_StatPointsStayWithinTheUnassignedPoints()
+	{
+		Play p = AtHeroes(0).Do("tap StatsButton", "wait 1", "tap AddStrengthPointButton");
+		Assert.Contains("AVAILABLE POINTS:[00FF00]2", p.Screen);
+		Assert.Contains("STRENGTH:[00FF00]13", p.Screen);
+		Assert.Contains("PDMG:[00FF00]102", p.Screen);
+		p.Do("tap AddVitalityPointButton", "tap AddVitalityPointButton");
+		Assert.Contains("button AddStrengthPointButton (disabled)", p.Screen);
+		p.Do("tap RemoveVitalityPointButton");
+		Assert.Contains("button AddStrengthPointButton\n", p.Screen);
+		ParseUserHero hero = Play.Parse.currentUserHero;
+		Assert.False(CryptoPlayerPrefs.HasKey(hero.ObjectId));
+		p.Do("tap statsPanelController/ClosePanel");
+		Assert.Equal(11, Serialization.UnitySerializer.JSONDeserialize<ParseUserHero>(CryptoPlayerPrefs.GetString(hero.ObjectId, null)).VIT);
+	}
+
+	[Fact]
+	public void Job12_AnOwnedSkillGoesIntoTheChosenSlot()
+	{
+		Play p = AtHeroes(1000).Do("tap SkillsButton", "wait 1", "tap ShowBuySkillsPanel", "wait 1");
+		foreach (string skill in new[] { "slash", "fireball", "heal", "cleave" })
+			p.Do("tap 0000. " + skill, "tap buySkillButton", "wait 1", "tap nextButton");
+		p.Do("tap buySkillsPanelController/ClosePanel", "wait 1");
+		Assert.Contains("button skill1Button\n  SLASH", p.Screen);
+		Assert.Contains("item 0000. cleave", p.Screen);
+		p.Do("tap skill1Button", "tap 0000. cleave");
+		Assert.Equal("CLEAVE", Play.Parse.currentUserHero.UserSkill1.SkillName);
+		Assert.Contains("button skill1Button\n  CLEAVE", p.Screen);
+		Assert.Contains("item 0000. slash", p.Screen);
+		p.Do("tap skillsPanelController/ClosePanel");
+		Assert.True(CryptoPlayerPrefs.HasKey(Play.Parse.currentUserHero.ObjectId));
+	}
+
+	[Fact]
+	public void Job13_TrainingASkillTakesGoldAndEquipsIt()
+	{
+		Play p = AtHeroes(0).Do("tap SkillsButton", "wait 1", "tap ShowBuySkillsPanel", "wait 1", "tap 0001. fireball", "tap buySkillButton");
+		Assert.Contains("YOU DON'T HAVE ENOUGH GOLD FOR THIS SKILL", p.Screen);
+		Play.User.Gold = 25;
+		p.Do("tap 0000. slash", "tap 0001. fireball", "tap buySkillButton", "wait 1");
+		Assert.Contains("[-] EQUIPPED [00CC00]FIREBALL[-] IN SKILL SLOT 1.", p.Screen);
+		Assert.Equal(5, Play.User.Gold);
+		Assert.Equal("FIREBALL", Play.Parse.currentUserHero.UserSkill1.SkillName);
+		ParseUserSkill saved = Play.Server<ParseUserSkill>("skillName", "FIREBALL");
+		Assert.Contains(Play.User.UserSkills.Query.FindAsync().Result, s => s.ObjectId == saved.ObjectId);
+		Assert.DoesNotContain("fireball", p.Screen.Split("item ").Skip(1).Select(i => i.Split('\n')[0]));
+	}
+
+	[Fact]
+	public void Job14_HiringAHeroNeedsItsGold()
+	{
+		Play p = AtHeroes(100).Do("tap HireHeroButton", "wait 1");
+		Assert.DoesNotContain("knight", p.Screen);
+		Assert.Contains("item 0001. rogue\n  [FFFF00]500G[-]", p.Screen);
+		p.Do("tap 0001. rogue", "type HeroNameInput Shade", "tap CreateHeroButton");
+		Assert.Contains("YOU DON'T HAVE ENOUGH GOLD FOR THIS HERO", p.Screen);
+		Play.User.Gold = 600;
+		p.Do("tap 0001. rogue", "type HeroNameInput Shade", "tap CreateHeroButton", "wait 1");
+		Assert.Contains("[00CC00]Shade[-] IS NOW YOUR CURRENT HERO.", p.Screen);
+		Assert.Equal(100, Play.User.Gold);
+		Assert.Equal("Shade", Play.Parse.currentUserHero.HeroName);
+		Assert.Equal("rogue", Play.Server<ParseUserHero>("heroName", "Shade").AssetName);
+	}
 }
