@@ -218,4 +218,136 @@ public class JobTests
 		Assert.Equal("Shade", Play.Parse.currentUserHero.HeroName);
 		Assert.Equal("rogue", Play.Server<ParseUserHero>("heroName", "Shade").AssetName);
 	}
+
+	/// <summary>A valid GTIN-8 made from n.</summary>
+	static string Ean8(int n)
+	{
+		string body = n.ToString("D7");
+		int sum = body.Select((c, i) => (c - '0') * (i % 2 == 0 ? 3 : 1)).Sum();
+		return body + (10 - sum % 10) % 10;
+	}
+
+	static Play AtScanner()
+	{
+		return new Play().WithHero().Do("tap ScanButton", "wait 1", "tap nextButton", "tap nextButton");
+	}
+
+	[Fact]
+	public void Job15_AScannedCodeRevealsItsMonsterOnceAndTwentyIsTheLimit()
+	{
+		Play p = new Play().WithHero().Do("tap ScanButton", "wait 1");
+		Assert.Contains("THIS IS THE CODE SCANNER.", p.Screen);
+		p.Do("tap nextButton", "tap nextButton", "tap ScanButton");
+		Assert.Contains("button RescanButton\n", p.Screen);
+		Assert.Contains("button ReManualButton\n", p.Screen);
+		p.Scan("4006381333931");
+		ParseBarcodeMonster monster = Play.Parse.currentMonster;
+		Assert.Contains(monster.MonsterName + "\n  Level: [00FF00]1[-]", p.Screen);
+		Assert.Contains("SCANS: [00FF00]1[-]", p.Screen);
+		Assert.Contains("button BattleButton\n", p.Screen);
+		Assert.NotEmpty(Play.Scene<ScannerController>().voxelator.EdgeMesh.GetComponent<MeshFilter>().mesh.vertices);
+		Assert.Contains(Play.User.FoundBarcodeMonsters.Query.FindAsync().Result, m => m.ObjectId == monster.ObjectId);
+		p.Scan("4006381333931");
+		Assert.Equal(2, Play.Parse.foundBarcodeMonsters.Count);
+		Assert.Equal(2, Play.Server<ParseBarcodeMonster>("barcode", "4006381333931").Scans);
+		for (int i = 1; i < 19; i++) p.Scan(Ean8(i));
+		Assert.Contains("YOU'VE REACHED THE MAXIMUM NUMBER OF MONSTERS", p.Screen);
+		Assert.DoesNotContain("button RescanButton", p.Screen);
+		p.Do("tap nextButton", "tap nextButton", "tap MonstersButton", "wait 1", "tap ScanButton", "wait 1");
+		Assert.Contains("button ScanButton (disabled)\n  SCANNER", p.Screen.Replace("button ManualButton (disabled)\n", string.Empty));
+		Assert.Contains("YOU'VE REACHED THE MAXIMUM", p.Screen);
+		Assert.Equal(19, Play.User.FoundBarcodeMonsters.Query.FindAsync().Result.Count());
+	}
+
+	[Fact]
+	public void Job16_ManualCodesMustBeValidGtins()
+	{
+		Play p = AtScanner().Do("tap ManualButton", "type ManualBarcodeInput 4006381333932");
+		Assert.Contains("THIS DOESN'T APPEAR TO BE A VALID BARCODE", p.Screen);
+		p.Do("type ManualBarcodeInput 96385074", "wait 1");
+		Assert.Equal("96385074", Play.Parse.currentMonster.Barcode);
+		Assert.Contains(Play.Parse.currentMonster.MonsterName, p.Screen);
+		Assert.Contains("button BattleButton\n", p.Screen);
+	}
+
+	[Fact]
+	public void Job17_MonstersAreSortedAndForgottenButNeverTheSensei()
+	{
+		Play p = AtScanner().Scan("96385074").Scan("4006381333931");
+		string strong = Play.Parse.currentMonster.ObjectId;
+		ParseCloud.CallFunctionAsync<ParseObject>("grantMonsterXP", new System.Collections.Generic.Dictionary<string, object> { { "monsterID", strong }, { "xpGrant", 80 }, { "monsterWon", 1 } }).Wait();
+		p.Do("restart", "wait 5", "tap MonstersButton", "wait 1");
+		int strongAt = p.Screen.IndexOf("LVL:[FF0000]5[-]"), weakAt = p.Screen.IndexOf("LVL:[FFFF00]1[-]"), senseiAt = p.Screen.IndexOf("item 00002. old-sensei");
+		Assert.True(0 < strongAt && strongAt < weakAt && weakAt < senseiAt);
+		p.Do("tap 00002. old-sensei", "tap forgetMonsterButton");
+		Assert.Contains("Train with me if you must", p.Screen);
+		Assert.DoesNotContain("ARE YOU SURE", p.Screen);
+		p.Do("tap 00000. " + Play.Parse.foundBarcodeMonsters[0].AssetName, "tap forgetMonsterButton");
+		Assert.Contains("ARE YOU SURE YOU WANT TO FORGET", p.Screen);
+		p.Do("tap OnYesPress");
+		Assert.DoesNotContain(Play.Parse.foundBarcodeMonsters, m => m.ObjectId == strong);
+		p.Do("tap HomeButton", "wait 1");
+		Assert.DoesNotContain(Play.User.FoundBarcodeMonsters.Query.FindAsync().Result, m => m.ObjectId == strong);
+		Assert.Single(Play.User.FoundBarcodeMonsters.Query.FindAsync().Result);
+	}
+
+	static Play InBattle()
+	{
+		return AtScanner().Scan("96385074").Do("tap BattleButton");
+	}
+
+	[Fact]
+	public void Job18_ABattleCountsDownAndEndsWhenOneSideDies()
+	{
+		Play p = InBattle();
+		Assert.Contains("GET", p.Screen);
+		p.Do("wait 0.65");
+		Assert.Contains("READY", p.Screen);
+		p.Do("wait 1.5");
+		Assert.Contains("button TriggerAttack\n  ATTACK!", p.Screen);
+		Assert.Contains("button TriggerSpecialSkill1 (disabled)", p.Screen);
+		BattleController battle = Play.Scene<BattleController>();
+		int heroHP = battle.player.CurrentHP;
+		p.Do("wait 3");
+		Assert.True(battle.player.CurrentHP < heroHP);
+		Assert.True(battle.player.FighterHPBar.CurrentValue < heroHP);
+		bool hitShown = false;
+		for (int i = 0; i < 60 && p.Screen.StartsWith("== Battle =="); i++)
+		{
+			if (p.Screen.Contains("button TriggerAttack\n")) p.Do("tap TriggerAttack");
+			HitLabelController hit = Play.Scene<HitLabelController>();
+			hitShown |= hit != null && p.Screen.Contains("  " + hit.label.text + "\n");
+			p.Do("wait 0.5");
+		}
+		Assert.True(hitShown);
+		Assert.StartsWith("== BattleOver ==", p.Screen);
+	}
+
+	[Fact]
+	public void Job19_AWonBattleGrantsGoldAndXPAndTheServerGrowsTheMonster()
+	{
+		Play p = InBattle().Do("wait 3");
+		Play.User.XP = 9;
+		Play.User.Gold = 9;
+		Play.Scene<BattleController>().monster.CurrentHP = 0;
+		p.Do("wait 4");
+		Assert.StartsWith("== BattleOver ==", p.Screen);
+		Assert.Contains("YOU WON!", p.Screen);
+		int xp = Util.GetXPForFightWonAgainstLevel(1), gold = (int)(Util.GetGoldForFightWonAgainstLevel(1) * 1.0f);
+		Assert.Equal(9 + gold, Play.User.Gold);
+		Assert.Equal(2, Play.User.Level);
+		Assert.Equal(9 + xp - 10, Play.User.XP);
+		Assert.Equal(46, Play.User.StatPointsEarned);
+		Assert.Equal(1, Play.User.Wins);
+		Assert.Equal(1, Play.Parse.currentUserHero.Fights);
+		Assert.Contains("AHA! YOU NOW HAVE ENOUGH GOLD TO BUY A SKILL", p.Screen);
+		Assert.Equal(1, Play.Server<ParseBarcodeMonster>("barcode", "96385074").Fights);
+		Assert.Contains("button RematchButton\n", p.Screen);
+		p.Do("wait 1.5");
+		Assert.Contains("GOLD:[FFFF00]" + gold, p.Screen);
+		p.Do("tap nextButton", "wait 8");
+		Assert.Contains("CONGRATULATIONS! YOU'RE NOW LEVEL [00CC00]2[-]. AND HAVE [00CC00]3[-] NEW STAT POINTS", p.Screen);
+		p.Do("tap RematchButton", "wait 1");
+		Assert.StartsWith("== Battle ==", p.Screen);
+	}
 }
