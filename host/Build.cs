@@ -7,7 +7,7 @@ using UnityEngine;
 /// Helpers that lay out scene objects as the editor would: a child object for each field a script
 /// names, buttons, inputs and sliders wired to the handlers the code defines.
 /// </summary>
-static class Build
+public static class Build
 {
 	static readonly Type[] wiredByScene = { typeof(SceneController), typeof(SlidePanelController), typeof(Fighter), typeof(BottomUIController) };
 

@@ -350,4 +350,74 @@ public class JobTests
 		p.Do("tap RematchButton", "wait 1");
 		Assert.StartsWith("== Battle ==", p.Screen);
 	}
+
+	[Fact]
+	public void Job20_TheStoreListsProductsAndAnswersUnpaid()
+	{
+		Play p = new Play().WithHero().Do("tap ShopButton", "wait 1");
+		Assert.Contains("item 01. remove ads purchase\n  [FFFF00]$0.99", p.Screen);
+		Assert.Contains("item 05. pile of gold\n  [FFFF00]$9.99", p.Screen);
+		p.Do("tap 02. purse of gold");
+		Assert.Contains("GOLD PURSE", p.Screen);
+		p.Do("tap buyButton", "wait 1");
+		Assert.Equal(0, Play.User.Gold);
+		Assert.DoesNotContain("Excellent!", p.Screen);
+		Prime31.IAP.OwnedBeforeForTest("remove_ads");
+		p.Do("tap 01. remove ads purchase", "tap buyButton", "wait 1");
+		Assert.Contains("YOU'VE ALREADY PAID TO REMOVE ADS", p.Screen);
+		Assert.True(GameController.Instance.AdsRemoved());
+		Assert.Equal(0, AdMobAndroid.getAdViewHeight());
+		Assert.DoesNotContain("remove ads purchase", p.Screen);
+	}
+
+	[Fact]
+	public void Job21_TheBannerShowsUnlessAdsAreRemoved()
+	{
+		Play p = new Play().Do("wait 3");
+		Assert.True(AdMobAndroid.getAdViewHeight() > 0);
+		p.WithHero().Do("tap ToggleAds");
+		Assert.Equal(0, AdMobAndroid.getAdViewHeight());
+		p.Do("restart", "wait 5");
+		Assert.Equal(0, AdMobAndroid.getAdViewHeight());
+		p.Do("tap ToggleAds");
+		Assert.True(AdMobAndroid.getAdViewHeight() > 0);
+	}
+
+	[Fact]
+	public void Job22_ChangesAreStashedThenSavedAndAStashNewerThanTheServerWins()
+	{
+		Play p = AtHeroes(0).Do("tap StatsButton", "wait 1", "tap AddStrengthPointButton", "tap statsPanelController/ClosePanel");
+		string hero = Play.Parse.currentUserHero.ObjectId;
+		Assert.True(CryptoPlayerPrefs.HasKey(hero));
+		Assert.Equal(12, Play.Server<ParseUserHero>("objectId", hero).STR);
+		p.Do("wait 300");
+		Assert.Equal(13, Play.Server<ParseUserHero>("objectId", hero).STR);
+		Assert.False(CryptoPlayerPrefs.HasKey(hero));
+		p.Do("tap StatsButton", "wait 1", "tap AddStrengthPointButton", "tap statsPanelController/ClosePanel", "restart", "wait 5");
+		Assert.Equal(14, Play.Parse.currentUserHero.STR);
+		Assert.Equal(13, Play.Server<ParseUserHero>("objectId", hero).STR);
+		p.Do("wait 300");
+		Assert.Equal(14, Play.Server<ParseUserHero>("objectId", hero).STR);
+	}
+
+	[Fact]
+	public void Job23_TheTestScreenAnimatesAGrantAcrossLevels()
+	{
+		Play p = new Play().Do("load Test", "wait 2");
+		Assert.Contains("LEVEL 11", p.Screen);
+		p.Do("wait 6");
+		ProgressBar bar = Play.Scene<TestSceneController>().progressBar;
+		Assert.True(int.Parse(bar.BarLabel.text.Substring(6)) > 12);
+		Assert.Equal(Util.GetXPRequiredToLevel(int.Parse(bar.BarLabel.text.Substring(6))), bar.TotalValue);
+	}
+
+	[Fact]
+	public void Job24_AScreenOpenedDirectlyLogsInWithTheSavedLogin()
+	{
+		Play p = new Play().WithHero().Do("restart", "load Home", "wait 2");
+		Assert.StartsWith("== Home ==", p.Screen);
+		Assert.Equal("alice", Play.User.Username);
+		Assert.Equal("Bravo", Play.Parse.currentUserHero.HeroName);
+		Assert.Equal("knight", Play.Scene<HomeController>().voxelator.SourceImage.name);
+	}
 }
