@@ -20,9 +20,7 @@ public static class Build
 
 	public static T Add<T>(GameObject parent, string name) where T : Component
 	{
-		T c = Child(parent, name).AddComponent<T>();
-		Fill(c);
-		return c;
+		return (T)Part(parent, name, typeof(T));
 	}
 
 	/// <summary>An inactive root that the scene is built under, then activated.</summary>
