@@ -21,6 +21,12 @@ public class Loom : MonoBehaviour
 		lock (queue) queue.Add(action);
 	}
 
+	/// <summary>Destroyed when the game quits: what was queued never runs.</summary>
+	void OnDestroy()
+	{
+		lock (queue) queue.Clear();
+	}
+
 	void Update()
 	{
 		Action[] actions;

@@ -196,7 +196,7 @@ namespace Parse
 			}
 		}
 
-		internal static void LogOut() { }
+		internal static void LogOut() { Debug.Log("Parse: logged out"); }
 
 		internal static void RequestPasswordReset(string email)
 		{
