@@ -100,7 +100,7 @@ public class JobTests
 	{
 		Play p = new Play().WithHero();
 		Assert.NotEmpty(Play.Scene<HomeController>().voxelator.EdgeMesh.GetComponent<MeshFilter>().mesh.vertices);
-		string ticker = string.Concat(Enumerable.Range(0, 11).Select(i => p.Do("wait 3").Screen));
+		string ticker = string.Concat(Enumerable.Range(0, 33).Select(i => p.Do("wait 1").Screen));
 		Assert.Contains("YOU'VE LOGGED IN 1 TIMES", ticker);
 		Assert.Contains("YOU'VE NOT FOUGHT ANY MONSTERS YET", ticker);
 		p.Do("tap OpenHelp");

@@ -253,7 +253,7 @@ namespace UnityEngine
 			c.destroyed = true;
 		}
 
-		/// <summary>Quits: OnApplicationQuit to every behaviour, then every object is destroyed.</summary>
+		/// <summary>Quits: OnApplicationQuit to every behaviour, then every object is destroyed; the next launch starts at time 0.</summary>
 		public static void Quit()
 		{
 			foreach (MonoBehaviour mb in SceneObjects().SelectMany(g => g.components.OfType<MonoBehaviour>()).ToList()) Call(mb, "OnApplicationQuit");
@@ -261,6 +261,7 @@ namespace UnityEngine
 			routines.Clear();
 			destroyQueue.Clear();
 			pendingLevel = null;
+			Time.time = 0;
 		}
 
 		/// <summary>Copies a hierarchy with its components; references inside it point at the copy.</summary>
