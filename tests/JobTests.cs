@@ -103,6 +103,8 @@ public class JobTests
 		string ticker = string.Concat(Enumerable.Range(0, 33).Select(i => p.Do("wait 1").Screen));
 		Assert.Contains("YOU'VE LOGGED IN 1 TIMES", ticker);
 		Assert.Contains("YOU'VE NOT FOUGHT ANY MONSTERS YET", ticker);
+		p.Do("tap QuestButtonPressed");
+		Assert.StartsWith("== Home ==", p.Screen);
 		p.Do("tap OpenHelp");
 		Assert.Contains("SCAN BARCODES TO FIND MONSTERS", p.Screen);
 		p.Do("key escape");

@@ -61,7 +61,6 @@ namespace UnityEngine
 		public void Rotate(Vector3 axis, float angle) { localRotation = localRotation * Quaternion.AngleAxis(angle, axis); }
 		public void Translate(float x, float y, float z) { position = position + rotation * new Vector3(x, y, z); }
 
-		public int childCount { get { return children.Count; } }
 		public IEnumerator GetEnumerator() { return children.ToList().GetEnumerator(); }
 	}
 }
