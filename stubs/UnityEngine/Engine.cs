@@ -210,7 +210,7 @@ namespace UnityEngine
 			if (pendingLevel == null) return;
 			string level = pendingLevel;
 			pendingLevel = null;
-			foreach (GameObject root in SceneObjects().Where(g => g.transform.parent == null && !g.keepOnLoad)) DestroyNow(root);
+			foreach (GameObject root in Roots().Where(g => !g.keepOnLoad).ToList()) DestroyNow(root);
 			Application.loadedLevelName = level;
 			SceneBuilder(level);
 		}
@@ -257,7 +257,7 @@ namespace UnityEngine
 		public static void Quit()
 		{
 			foreach (MonoBehaviour mb in SceneObjects().SelectMany(g => g.components.OfType<MonoBehaviour>()).ToList()) Call(mb, "OnApplicationQuit");
-			foreach (GameObject root in SceneObjects().Where(g => g.transform.parent == null)) DestroyNow(root);
+			foreach (GameObject root in Roots().ToList()) DestroyNow(root);
 			routines.Clear();
 			destroyQueue.Clear();
 			pendingLevel = null;
