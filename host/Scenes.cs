@@ -71,6 +71,7 @@ static class Scenes
 		Buttons(c, "heroASelect", "SelectHeroA", "heroBSelect", "SelectHeroB", "cancelButton", "CancelPressed", "createButton", "CreateHeroButtonPressed");
 		Submit(c.heroNameInput, c, "OnUserHeroNamed", 16);
 		Hide(c.heroASelect, c.heroBSelect, c.cancelButton, c.createButton, c.heroNameInput);
+		c.createButton.isEnabled = false;
 	}
 
 	static void Home(GameObject root)

@@ -85,7 +85,10 @@ public class JobTests
 		Assert.Contains("SELECT\n  MAGE", p.Screen);
 		InitialHeroSelectController c = Play.Scene<InitialHeroSelectController>();
 		Assert.NotEmpty(c.heroBVoxelator.EdgeMesh.GetComponent<MeshFilter>().mesh.vertices);
-		p.Do("tap heroBSelect", "type heroNameInput Merlin", "tap createButton");
+		p.Do("tap heroBSelect", "tap createButton");
+		Assert.Contains("input heroNameInput", p.Screen);
+		Assert.DoesNotContain("IS YOUR FIRST HERO", p.Screen);
+		p.Do("type heroNameInput Merlin", "tap createButton");
 		Assert.Contains("[00CC00]Merlin[-] IS YOUR FIRST HERO", p.Screen);
 		ParseUserHero hero = Play.Server<ParseUserHero>("heroName", "Merlin");
 		Assert.Equal("mage", hero.AssetName);
