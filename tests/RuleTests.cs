@@ -209,12 +209,12 @@ public class RuleTests
 		Play p = new Play().WithHero().Do("tap ScanButton", "wait 1", "tap nextButton", "tap nextButton").Scan("96385074");
 		ParseBarcodeMonster monster = Play.Parse.currentMonster;
 		string before = monster.MonsterName;
-		monster.UpdateXPAndLevel(15, 0);
+		Engine.OnMainThread(() => monster.UpdateXPAndLevel(15, 0));
 		p.Do("wait 1");
 		Assert.Equal(2, monster.Level);
 		Assert.Equal(1, monster.PowerLevel);
 		Assert.DoesNotContain("MONSTER POWER LEVEL UP!", p.Screen);
-		monster.UpdateXPAndLevel(200, 1);
+		Engine.OnMainThread(() => monster.UpdateXPAndLevel(200, 1));
 		p.Do("wait 1");
 		Assert.Equal(2, monster.PowerLevel);
 		Assert.Contains("MONSTER POWER LEVEL UP!\n  \n  [00CC00]" + before + "[-] HAS RUN AWAY AND [00CC00]" + monster.MonsterName, p.Screen);
