@@ -152,9 +152,9 @@ public class ParseController : MonoBehaviour {
 					CallCloudFunction(functionName, paramDict, successCallback, failureCallback, retryAttempts);
 				} else if(failureCallback != null){
 					ParseException parseE = (ParseException)t.Exception.InnerExceptions[0];
-					failureCallback(parseE.Message);
+					Loom.QueueOnMainThread(()=>failureCallback(parseE.Message));
 				} else {
-					GameController.ForceLoginFromTaskError(t, "Cloud Function Call Failed");
+					Loom.QueueOnMainThread(()=>GameController.ForceLoginFromTaskError(t, "Cloud Function Call Failed"));
 				}
 
 			} else {

@@ -24,6 +24,7 @@ public class ParseSyncManager : MonoBehaviour {
 
 	public void Reset(){
 		parseObjectSyncCache.Clear ();
+		syncingObjects.Clear ();
 	}
 
 	public void AddObjectToSaveCache(ParseObject p){
@@ -62,7 +63,7 @@ public class ParseSyncManager : MonoBehaviour {
 		while(true){
 			if(Time.time >= nextSyncTime){
 				if(parseObjectSyncCache.Count >= 1){
-					SyncCached( parseObjectSyncCache.Values.First() );
+					SyncCached( parseObjectSyncCache.Values.FirstOrDefault(o => !syncingObjects.Contains(o.ObjectId)) ?? parseObjectSyncCache.Values.First() );
 					if(parseObjectSyncCache.Count == 1) {
 						Debug.Log ("syncing final object in cache");
 						nextSyncTime = Time.time + kSyncDelay;
@@ -114,7 +115,7 @@ public class ParseSyncManager : MonoBehaviour {
 				Debug.Log ("found stashed hero: " + stashedHero.HeroName);
 				
 				if(stashedHero.Fights > hero.Fights || stashedHero.STR != hero.STR || stashedHero.DEX != hero.DEX || stashedHero.VIT != hero.VIT
-					|| stashedHero.INT != hero.INT || stashedHero.UserSkill1 != hero.UserSkill1 || stashedHero.UserSkill2 != hero.UserSkill2 || stashedHero.UserSkill3 != hero.UserSkill3){
+					|| stashedHero.INT != hero.INT || IdOf(stashedHero.UserSkill1) != IdOf(hero.UserSkill1) || IdOf(stashedHero.UserSkill2) != IdOf(hero.UserSkill2) || IdOf(stashedHero.UserSkill3) != IdOf(hero.UserSkill3)){
 					Debug.Log ("found stashed hero, updating " + hero.ObjectId + " " + hero.HeroName);
 
 					hero.Fights = stashedHero.Fights;
@@ -138,6 +139,11 @@ public class ParseSyncManager : MonoBehaviour {
 				Debug.LogWarning("error deserializing hero: " + e.Message);
 			}
 		}
+	}
+
+	// A stashed skill is a new object, so skills are told apart by id.
+	static string IdOf(ParseObject o){
+		return o == null ? null : o.ObjectId;
 	}
 
 	public void UpdateSkillFromCachedIfAvailable(ParseUserSkill skill){

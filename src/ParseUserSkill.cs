@@ -279,7 +279,7 @@ public class ParseUserSkill : ParseObject
             effectString += "HEAL:[00FF00]+";
         else
             effectString += "DMG:[00FF00]";
-        effectString += ((int) GetAverageSkillDamage()).KiloFormat() + "[-]";
+        effectString += ((int) (Healing ? GetAverageSkillHealing() : GetAverageSkillDamage())).KiloFormat() + "[-]";
         return effectString;
     }
 
@@ -290,7 +290,7 @@ public class ParseUserSkill : ParseObject
             effectString += "HEAL:[00FF00]+";
         else
             effectString += "DAMAGE:[00FF00]";
-        effectString += ((int) GetAverageSkillDamage()).KiloFormat() + "[-]";
+        effectString += ((int) (Healing ? GetAverageSkillHealing() : GetAverageSkillDamage())).KiloFormat() + "[-]";
         return effectString;
     }
 }

@@ -189,6 +189,12 @@ public class JobTests
 		Assert.Equal("CLEAVE", Play.Parse.currentUserHero.UserSkill1.SkillName);
 		Assert.Contains("button skill1Button\n  CLEAVE", p.Screen);
 		Assert.Contains("item 0000. slash", p.Screen);
+		p.Do("tap skill3Button", "tap 0000. slash");
+		ParseUserSkill heal = Play.Parse.userSkills.Single(s => s.Healing);
+		string healing = "HEAL:[00FF00]+" + ((int)(Play.Parse.currentUserHero.BaseMagicalEffect() * heal.GetSkillMultiplier())).KiloFormat() + "[-]";
+		Assert.Contains("item 0000. heal\n  " + healing, p.Screen);
+		p.Do("tap 0000. heal");
+		Assert.Contains(healing + " COOLDOWN", p.Screen);
 		p.Do("tap skillsPanelController/ClosePanel");
 		Assert.True(CryptoPlayerPrefs.HasKey(Play.Parse.currentUserHero.ObjectId));
 	}
@@ -391,7 +397,9 @@ public class JobTests
 	[Fact]
 	public void Job22_ChangesAreStashedThenSavedAndAStashNewerThanTheServerWins()
 	{
-		Play p = AtHeroes(0).Do("tap StatsButton", "wait 1", "tap AddStrengthPointButton", "tap statsPanelController/ClosePanel");
+		Play p = AtHeroes(0);
+		Play.Parse.syncManager.AddObjectToSaveCache(new ParseUserSkill { ObjectId = "gone", SkillName = "GONE" });
+		p.Do("tap StatsButton", "wait 1", "tap AddStrengthPointButton", "tap statsPanelController/ClosePanel");
 		string hero = Play.Parse.currentUserHero.ObjectId;
 		Assert.True(CryptoPlayerPrefs.HasKey(hero));
 		Assert.Equal(12, Play.Server<ParseUserHero>("objectId", hero).STR);

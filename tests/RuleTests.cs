@@ -145,6 +145,12 @@ public class RuleTests
 		Assert.Equal(4, newer.Level);
 		Assert.False(CryptoPlayerPrefs.HasKey("skill"));
 
+		sync.AddObjectToSaveCache(new ParseUserHero { ObjectId = "hero", Fights = 1, UserSkill1 = new ParseUserSkill { ObjectId = "skill" } });
+		ParseUserHero newerHero = new ParseUserHero { ObjectId = "hero", Fights = 2, UserSkill1 = new ParseUserSkill { ObjectId = "skill" } };
+		sync.UpdateHeroFromCachedIfAvailable(newerHero);
+		Assert.Equal(2, newerHero.Fights);
+		Assert.False(CryptoPlayerPrefs.HasKey("hero"));
+
 		ParseBarcodeWarsUser user = new ParseBarcodeWarsUser { ObjectId = "user", Sessions = 5, Gold = 70 };
 		sync.AddObjectToSaveCache(user);
 		ParseBarcodeWarsUser remote = new ParseBarcodeWarsUser { ObjectId = "user", Sessions = 6, Gold = 10 };
