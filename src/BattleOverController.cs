@@ -59,6 +59,7 @@ public class BattleOverController : SceneController {
 		RematchButton.isEnabled = true;
 
 		ParseBarcodeMonster monster = ParseController.Instance.currentMonster;
+		if(monster == null) yield break;
 		//UI
 		StartCoroutine(UpdateXPBarRoutine(MonsterXPBar, monsterLevelBeforeGrant, Util.GetCumlativeXPBasedOnLevelAndXP(monster.Level, monster.XP) - Util.GetCumlativeXPBasedOnLevelAndXP(monsterLevelBeforeGrant, MonsterXPBar.CurrentValue), null, false));
 		MonsterTexture.mainTexture = (Texture2D)Resources.Load("Images/monsters/" + monster.AssetName);
@@ -70,7 +71,7 @@ public class BattleOverController : SceneController {
 		ParseUserHero userHero = ParseController.Instance.currentUserHero;
 		ParseBarcodeMonster monster = ParseController.Instance.currentMonster;
 	    
-		monsterLevelBeforeGrant = monster.Level;
+		monsterLevelBeforeGrant = monster != null ? monster.Level : 0;
 
 		
 		//Add in Bonusage

@@ -144,6 +144,9 @@ public class BuySkillsPanelController : SlidePanelController {
 	private void BuySkillPressed() {
 		buySkillButton.isEnabled = false;
 		ParseBarcodeWarsUser user = ParseController.Instance.currentUser;
+		// Locals, so selecting another skill while the save runs changes nothing about this one.
+		ParseUserSkill newlyCreatedUserSkill = this.newlyCreatedUserSkill;
+		ParseBaseSkill newSkillBaseSkill = this.newSkillBaseSkill;
 		if( user.Gold < newSkillBaseSkill.GoldCost ) {
 			GameController.Instance.AddErrorDialog("OOPS!\nYOU DON'T HAVE ENOUGH GOLD FOR THIS SKILL.\nGOLD IS WON FROM FIGHTING MONSTERS AND COMPLETING QUESTS, OR YOU CAN BUY GOLD IN THE SHOP.");
 		} else {

@@ -235,7 +235,7 @@ public class Fighter : MonoBehaviour {
 				Debug.Log(gameObject.name + " died!");
 			}
 
-			if (!IsPlayer) {
+			if (!IsPlayer && FighterState == FighterStatus.FIGHTING) {
 				// Monster is FIGHTING an automated algorithm chooses to do an attack
 				Skills.Shuffle();
 				foreach (Skill skill in Skills) {

@@ -142,6 +142,7 @@ public class InitialHeroSelectController : SceneController
 			heroB.SetActive(true);
 		} else {
 			heroNameInput.text = string.Empty;
+			createButton.isEnabled = false;
 			titleText.text = string.Empty;
 			// Reads the hero built by SetNewHeroUp, which must run before ShowCreateUI(true).
 			infoText.text = newlyCreatedUserHero.BaseHeroStatsString();
@@ -174,18 +175,24 @@ public class InitialHeroSelectController : SceneController
 		newlyCreatedUserHero.SaveAsync().ContinueWith(heroT => {
 			if (heroT.IsFaulted) {
 				GameController.ShowErrorFromParseTask(heroT, "ERROR CREATING HERO");
-				createButton.gameObject.SetActive(true);
-				cancelButton.gameObject.SetActive(true);
-				heroNameInput.gameObject.SetActive(true);
+				Loom.QueueOnMainThread(() => {
+					createButton.isEnabled = true;
+					createButton.gameObject.SetActive(true);
+					cancelButton.gameObject.SetActive(true);
+					heroNameInput.gameObject.SetActive(true);
+				});
 			} else {
 				Debug.Log("syncing user");
 				user.CurrentUserHeroPointer = newlyCreatedUserHero;
 				user.SaveAsync().ContinueWith(userT => {
 					if (userT.IsFaulted) {
 						GameController.ShowErrorFromParseTask(userT, "ERROR SYNCING USER");
-						createButton.gameObject.SetActive(true);
-						cancelButton.gameObject.SetActive(true);
-						heroNameInput.gameObject.SetActive(true);
+						Loom.QueueOnMainThread(() => {
+							createButton.isEnabled = true;
+							createButton.gameObject.SetActive(true);
+							cancelButton.gameObject.SetActive(true);
+							heroNameInput.gameObject.SetActive(true);
+						});
 					} else {
 						Loom.QueueOnMainThread(() => {
 							Debug.Log("added hero and set it to be users current hero");

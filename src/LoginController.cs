@@ -86,12 +86,12 @@ public class LoginController : SceneController
     public void OnEmailSubmit()
     {
         string emailError = ValidateEmail();
-        // On failure the mode's button keeps its earlier state; only a passing submit re-runs
-        // ValidateReadyToSubmit.
+        // Every submit re-runs ValidateReadyToSubmit, so a failing one turns the mode's button off.
         if (emailError != null)
         {
             GameController.Instance.AddErrorDialog("Invalid email");
             infoText.text = startingInfoText;
+            ValidateReadyToSubmit();
         }
         else
         {
@@ -106,6 +106,7 @@ public class LoginController : SceneController
         {
             GameController.Instance.AddErrorDialog("Bad username: " + usernameError);
             infoText.text = startingInfoText;
+            ValidateReadyToSubmit();
         }
         else
         {
@@ -120,6 +121,7 @@ public class LoginController : SceneController
         {
             GameController.Instance.AddErrorDialog("Bad password: " + passwordError);
             infoText.text = startingInfoText;
+            ValidateReadyToSubmit();
         }
         else
         {
@@ -234,10 +236,14 @@ public class LoginController : SceneController
 							);
 
 						infoText.text = "Loading hero details ...";
-						// t2 is never examined, so the home screen opens whether or not the fetch
-						// succeeded.
+						// A failed fetch logs out with its error instead of opening the home screen.
 						currentHeroPointer.FetchAsync().ContinueWith(t2 =>
 						{
+							if (t2.IsFaulted)
+							{
+								GameController.ForceLoginFromTaskError(t2, "LOGIN ERROR");
+								return;
+							}
 							Loom.QueueOnMainThread(() =>
 							{
 								// update the hero from cached Parse copy if we have one

@@ -189,6 +189,10 @@ public class ParseController : MonoBehaviour {
 					return;
 				}
 				hero.FetchAsync().ContinueWith(heroTask => Loom.QueueOnMainThread(()=>{
+					if (heroTask.IsFaulted) {
+						GameController.ForceLoginFromTaskError(heroTask, "LOGIN ERROR");
+						return;
+					}
 					syncManager.UpdateHeroFromCachedIfAvailable(hero);
 					currentUserHero = hero;
 					done = true;

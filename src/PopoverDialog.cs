@@ -84,8 +84,11 @@ public class PopoverDialog : MonoBehaviour {
 	    }
 	    
 	    void RemoveDialog() {
-            // closeAction runs before the fade, and the button is disabled so a second tap cannot
-            // close again.
+            // closeAction runs before the fade, and the button is disabled so a second tap, on
+            // either button, cannot close again.
+            if (!nextButton.isEnabled) {
+                return;
+            }
             if (closeAction != null) {
                 closeAction();
             }

@@ -70,6 +70,7 @@ public class RotateOnDrag : MonoBehaviour
                     }
                     break;
 
+                case TouchPhase.Canceled:
                 case TouchPhase.Ended:
                     _userControlled = false;
                     break;

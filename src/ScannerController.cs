@@ -40,6 +40,7 @@ public class ScannerController : SceneController
 		MonsterNameLabel.text = "SCANNER";
 		MonsterInfoLabel.text = "Loading found barcodes ...";
 		ScanButton.isEnabled = false;
+		ManualButton.isEnabled = false;
 		RescanButton.gameObject.SetActive(false);
 		ReManualButton.gameObject.SetActive(false);
 		BattleButton.gameObject.SetActive(false);
@@ -179,6 +180,7 @@ public class ScannerController : SceneController
 			RescanButton.gameObject.SetActive(true);
 			ReManualButton.gameObject.SetActive(true);
 		} else {
+			ScanButton.enabled = true;
 			ScanButton.gameObject.SetActive(true);
 			ManualButton.gameObject.SetActive(true);
 		}

@@ -168,6 +168,7 @@ public class Skill : MonoBehaviour {
 		var parseMobUsingSkill = SkillOwner.parseMob;
 
 		// Healing always lands and has no random spread. A critical still doubles it.
+		skillHit = true;
 		Critical = Random.Range(0f,1f) < parseMobUsingSkill.CritChance();
 		
 		var baseEffect = parseSkill.Physical ? parseMobUsingSkill.BasePhysicalEffect() : parseMobUsingSkill.BaseMagicalEffect();

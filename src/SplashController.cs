@@ -114,7 +114,7 @@ public class SplashController : SceneController {
 			Debug.Log("read current version from file as : " + thisBuildVersion);
 
 			// Passing a body makes this a POST, and the bytes change on every call.
-			WWW file = new WWW(TestJSONMode ? kTestAndroidVersionInfoURL : kAndroidVersionInfoURL, (System.BitConverter.GetBytes(System.DateTime.Now.Ticks)));
+			WWW file = new WWW(Application.platform == RuntimePlatform.IPhonePlayer ? (TestJSONMode ? kTestiOSVersionInfoURL : kiOSVersionInfoURL) : (TestJSONMode ? kTestAndroidVersionInfoURL : kAndroidVersionInfoURL), (System.BitConverter.GetBytes(System.DateTime.Now.Ticks)));
 			yield return file;
 			if (file.error != null){
 					Debug.Log("error in checking version: " + file.error);
@@ -228,6 +228,11 @@ public class SplashController : SceneController {
 											InfoText.text = "Loading hero details ...";
 											hero.FetchAsync().ContinueWith(heroTask =>{
 												Loom.QueueOnMainThread(()=>{
+													// A failed fetch goes to the login screen, as a failed login does.
+													if (heroTask.IsFaulted){
+														StartCoroutine(GoLogin());
+														return;
+													}
 													ParseController.Instance.syncManager.UpdateHeroFromCachedIfAvailable(hero);
 													ParseController.Instance.currentUserHero = hero;
 													StartCoroutine(GoHome());

@@ -67,11 +67,12 @@ public class Voxelator : MonoBehaviour {
 		verts[3] = new Vector3((ImageWidth/2) * BlockSize,(ImageHeight/2) * BlockSize,ZOffset+((BlockSize*Thickness)/2));
 		CreateFaceMesh(verts,FrontFace);
 	
+		// The back quad sits the same distance behind the blocks' back plane.
 		Vector3[] verts2 = new Vector3[4];
-		verts2[0] = new Vector3(-(ImageWidth/2) * BlockSize,-(ImageHeight/2) * BlockSize,ZOffset+((BlockSize*Thickness)/2));
-		verts2[1] = new Vector3((ImageWidth/2) * BlockSize,-(ImageHeight/2) * BlockSize,ZOffset+((BlockSize*Thickness)/2));
-		verts2[2] = new Vector3(-(ImageWidth/2) * BlockSize, (ImageHeight/2) * BlockSize,ZOffset+((BlockSize*Thickness)/2));
-		verts2[3] = new Vector3((ImageWidth/2) * BlockSize,(ImageHeight/2) * BlockSize,ZOffset+((BlockSize*Thickness)/2));
+		verts2[0] = new Vector3(-(ImageWidth/2) * BlockSize,-(ImageHeight/2) * BlockSize,-(ZOffset+((BlockSize*Thickness)/2)));
+		verts2[1] = new Vector3((ImageWidth/2) * BlockSize,-(ImageHeight/2) * BlockSize,-(ZOffset+((BlockSize*Thickness)/2)));
+		verts2[2] = new Vector3(-(ImageWidth/2) * BlockSize, (ImageHeight/2) * BlockSize,-(ZOffset+((BlockSize*Thickness)/2)));
+		verts2[3] = new Vector3((ImageWidth/2) * BlockSize,(ImageHeight/2) * BlockSize,-(ZOffset+((BlockSize*Thickness)/2)));
 
 		CreateFaceMesh(verts2,BackFace);
 	}
@@ -124,6 +125,9 @@ public class Voxelator : MonoBehaviour {
 		Colors = new Color[VertCount];
 		Verts = new Vector3[VertCount];
 		Triangles = new int[VertCount];
+		// AddFace appends from these counters, so each build starts them at zero.
+		FaceCount = 0;
+		BuiltVertCount = 0;
 		
 		int ImageSize = ImageWidth*ImageHeight;
 		for(int i = 0; i < (ImageWidth*ImageHeight); i++) {

@@ -6,6 +6,12 @@ using Xunit;
 /// <summary>One short play of each job in the host, checked on what the game shows and stores.</summary>
 public class JobTests
 {
+	/// <summary>A user "bob" whose current hero is not on the server, so fetching it fails.</summary>
+	static void UserWithMissingHero()
+	{
+		new ParseBarcodeWarsUser { Username = "bob", Password = "pw", Level = 1, CurrentUserHeroPointer = new ParseUserHero { ObjectId = "gone" } }.SignUpAsync().Wait();
+	}
+
 	[Fact]
 	public void Job01_LaunchWithSavedLoginShowsNewMessagesThenLogsInHome()
 	{
@@ -17,6 +23,12 @@ public class JobTests
 		p.Do("tap nextButton", "wait 3");
 		Assert.StartsWith("== Home ==", p.Screen);
 		Assert.Equal("Bravo", Play.Parse.currentUserHero.HeroName);
+
+		UserWithMissingHero();
+		CryptoPlayerPrefs.SetString("USER_PREF_USERNAME", "bob");
+		CryptoPlayerPrefs.SetString("USER_PREF_PASSWORD", "pw");
+		p.Do("restart", "wait 5");
+		Assert.StartsWith("== Login ==", p.Screen);
 	}
 
 	[Fact]
@@ -63,6 +75,11 @@ public class JobTests
 		Assert.Equal("secret1", CryptoPlayerPrefs.GetString("USER_PREF_PASSWORD", null));
 		Assert.Equal(sessions + 1, Play.User.Sessions);
 		Assert.Equal("Android", Play.User.Platform);
+
+		UserWithMissingHero();
+		p.Do("tap LogoutButtonPressed", "wait 1", "type usernameInput bob", "type passwordInput pw", "tap loginButton", "wait 1");
+		Assert.StartsWith("== Login ==", p.Screen);
+		Assert.Contains("LOGIN ERROR\n  \n  404 Not Found: object not found\n  \n  LOGGING OUT.", p.Screen);
 	}
 
 	[Fact]
@@ -85,7 +102,7 @@ public class JobTests
 		Assert.Contains("SELECT\n  MAGE", p.Screen);
 		InitialHeroSelectController c = Play.Scene<InitialHeroSelectController>();
 		Assert.NotEmpty(c.heroBVoxelator.EdgeMesh.GetComponent<MeshFilter>().mesh.vertices);
-		p.Do("tap heroBSelect", "tap createButton");
+		p.Do("tap heroBSelect", "tap createButton", "type heroNameInput Merlin", "tap cancelButton", "tap heroBSelect", "tap createButton");
 		Assert.Contains("input heroNameInput", p.Screen);
 		Assert.DoesNotContain("IS YOUR FIRST HERO", p.Screen);
 		p.Do("type heroNameInput Merlin", "tap createButton");
@@ -108,8 +125,11 @@ public class JobTests
 		Assert.Contains("YOU'VE NOT FOUGHT ANY MONSTERS YET", ticker);
 		p.Do("tap QuestButtonPressed");
 		Assert.StartsWith("== Home ==", p.Screen);
+		float dialogZ = GameController.Instance.gameDialogZOffset;
 		p.Do("tap OpenHelp");
 		Assert.Contains("SCAN BARCODES TO FIND MONSTERS", p.Screen);
+		p.Do("tap CloseButtonHit", "tap CloseButtonHit");
+		Assert.Equal(dialogZ, GameController.Instance.gameDialogZOffset);
 		p.Do("key escape");
 		Assert.Contains("DO YOU WANT TO LOG OUT?", p.Screen);
 		p.Do("tap OnYesPress", "wait 1");
@@ -212,6 +232,14 @@ public class JobTests
 		ParseUserSkill saved = Play.Server<ParseUserSkill>("skillName", "FIREBALL");
 		Assert.Contains(Play.User.UserSkills.Query.FindAsync().Result, s => s.ObjectId == saved.ObjectId);
 		Assert.DoesNotContain("fireball", p.Screen.Split("item ").Skip(1).Select(i => i.Split('\n')[0]));
+
+		Play.User.Gold = 30;
+		p.Do("tap 0001. heal");
+		Engine.OnMainThread(() => { foreach (string tapped in new[] { "buySkillButton", "0000. slash" }) p.Host.Find(tapped).GetComponentInChildren<UIButtonMessage>().gameObject.SendMessage("OnClick"); });
+		p.Do("wait 1");
+		Assert.Contains("[-] EQUIPPED [00CC00]HEAL[-] IN SKILL SLOT 2.", p.Screen);
+		Assert.Equal("HEAL", Play.Parse.currentUserHero.UserSkill2.SkillName);
+		Assert.Equal(0, Play.User.Gold);
 	}
 
 	[Fact]
@@ -273,12 +301,19 @@ public class JobTests
 	[Fact]
 	public void Job16_ManualCodesMustBeValidGtins()
 	{
-		Play p = AtScanner().Do("tap ManualButton", "type ManualBarcodeInput 4006381333932");
+		Play p = AtScanner().Do("tap ManualButton", "tap CancelManualEntryButton");
+		Assert.True(Play.Scene<ScannerController>().ScanButton.enabled);
+		p.Do("tap ManualButton", "type ManualBarcodeInput 4006381333932");
 		Assert.Contains("THIS DOESN'T APPEAR TO BE A VALID BARCODE", p.Screen);
 		p.Do("type ManualBarcodeInput 96385074", "wait 1");
 		Assert.Equal("96385074", Play.Parse.currentMonster.Barcode);
 		Assert.Contains(Play.Parse.currentMonster.MonsterName, p.Screen);
 		Assert.Contains("button BattleButton\n", p.Screen);
+
+		p.Do("restart", "load Scanner");
+		Assert.Contains("button ManualButton (disabled)", p.Screen);
+		p.Do("wait 2");
+		Assert.Contains("button ManualButton\n", p.Screen);
 	}
 
 	[Fact]
@@ -332,6 +367,14 @@ public class JobTests
 		}
 		Assert.True(hitShown);
 		Assert.StartsWith("== BattleOver ==", p.Screen);
+	}
+
+	[Fact]
+	public void Job18_AHealAlwaysLandsUnderItsName()
+	{
+		Play p = AtHeroes(30).Do("tap SkillsButton", "wait 1", "tap ShowBuySkillsPanel", "wait 1", "tap 0002. heal", "tap buySkillButton", "wait 1", "tap nextButton",
+			"tap MonstersButton", "wait 1", "tap nextButton", "tap nextButton", "tap battleButton", "wait 3", "tap TriggerSpecialSkill1");
+		Assert.Contains("  " + Play.Scene<BattleController>().player.SpecialSkill1.Healing + "\n  HEAL\n", p.Screen);
 	}
 
 	[Fact]
@@ -432,5 +475,14 @@ public class JobTests
 		Assert.Equal("alice", Play.User.Username);
 		Assert.Equal("Bravo", Play.Parse.currentUserHero.HeroName);
 		Assert.Equal("knight", Play.Scene<HomeController>().voxelator.SourceImage.name);
+
+		p.Do("load BattleOver", "wait 2");
+		Assert.Contains("button RematchButton\n", p.Screen);
+
+		UserWithMissingHero();
+		CryptoPlayerPrefs.SetString("USER_PREF_USERNAME", "bob");
+		CryptoPlayerPrefs.SetString("USER_PREF_PASSWORD", "pw");
+		p.Do("restart", "load Home", "wait 2");
+		Assert.Contains("LOGGING OUT.", p.Screen);
 	}
 }

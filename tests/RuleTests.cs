@@ -121,6 +121,7 @@ public class RuleTests
 		int counted = (int)typeof(Voxelator).GetMethod("GetVertCountForImage", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(v, null);
 		Assert.Equal(4 * 8 * 6 + 28 * 12, counted);
 		Assert.Equal(counted, v.EdgeMesh.GetComponent<MeshFilter>().mesh.vertices.Length);
+		Assert.Equal(-v.FrontFace.GetComponent<MeshFilter>().mesh.vertices[0].z, v.BackFace.GetComponent<MeshFilter>().mesh.vertices[0].z);
 		v.CleanReset();
 		Assert.Null(v.SourceImage);
 		Assert.Empty(v.EdgeMesh.GetComponent<MeshFilter>().mesh.vertices);
