@@ -169,7 +169,8 @@ public class ParseController : MonoBehaviour {
 
 	/// <summary>
 	/// Logs in with the saved login, as SplashController.AllowLogin does, and fetches the current
-	/// hero before running the callback: the path a screen opened directly takes.
+	/// hero before running the callback: the path a screen opened directly takes. currentUser is set
+	/// only once the hero is fetched, as ScannerController waits on currentUser alone.
 	/// </summary>
 	public IEnumerator BackdoorLogin(System.Action callback = null) {
 
@@ -181,10 +182,11 @@ public class ParseController : MonoBehaviour {
 				return;
 			}
 			Loom.QueueOnMainThread(()=>{
-				currentUser = (ParseBarcodeWarsUser)t.Result;
-				syncManager.UpdateUserFromCachedIfAvailable(currentUser);
-				ParseUserHero hero = currentUser.CurrentUserHeroPointer;
+				ParseBarcodeWarsUser user = (ParseBarcodeWarsUser)t.Result;
+				syncManager.UpdateUserFromCachedIfAvailable(user);
+				ParseUserHero hero = user.CurrentUserHeroPointer;
 				if (hero == null) {
+					currentUser = user;
 					done = true;
 					return;
 				}
@@ -195,6 +197,7 @@ public class ParseController : MonoBehaviour {
 					}
 					syncManager.UpdateHeroFromCachedIfAvailable(hero);
 					currentUserHero = hero;
+					currentUser = user;
 					done = true;
 				}));
 			});
