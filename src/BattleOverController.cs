@@ -141,7 +141,7 @@ public class BattleOverController : SceneController {
 				MonsterXPBar.StartingValue = monster.XP;
 				MonsterXPBar.BarLabel.text = "LEVEL " + monster.Level;
 				
-				int monsterAwardXP = (int)(1.5f * Util.GetXPForFightWonAgainstLevel(ParseController.Instance.currentMonster.Level));
+				int monsterAwardXP = (int)(Constants.MONSTER_LEVELLING_ADVANTAGE_MULTIPLIER * Util.GetXPForFightWonAgainstLevel(ParseController.Instance.currentMonster.Level));
 				int heroAwardXP = Util.GetXPForFightWonAgainstLevel(user.Level);
 				int monsterXPToNextLevel = Util.GetXPRequiredToLevel(monster.Level);
 				
@@ -191,7 +191,7 @@ public class BattleOverController : SceneController {
 			if(xpGranted > 0){
 				// Skills earn three times the user's XP. RewardRoutine animates with the same
 				// factor, so the two must match.
-				skill.XP += (int)((float)xpGranted * 3.0f);		
+				skill.XP += (int)((float)xpGranted * Constants.XP_MULTIPLIER_FOR_SKILL_LEVELLING);		
 				skill.UpdateXPAndLevel(ParseController.Instance.currentUser.Level);
 			}
 		}else{
@@ -248,15 +248,15 @@ public class BattleOverController : SceneController {
 			yield return new WaitForSeconds(1.0f);
 
 			if(ParseController.Instance.heroEquippedSkill1 != null){
-				StartCoroutine(UpdateXPBarRoutine(Skill1XPBar, skill1LevelBeforeXPGrant, (int)((float)xpGranted * 3.0f), null, true));
+				StartCoroutine(UpdateXPBarRoutine(Skill1XPBar, skill1LevelBeforeXPGrant, (int)((float)xpGranted * Constants.XP_MULTIPLIER_FOR_SKILL_LEVELLING), null, true));
 			}
 			yield return new WaitForSeconds(1.0f);
 			if(ParseController.Instance.heroEquippedSkill2 != null){
-				StartCoroutine(UpdateXPBarRoutine(Skill2XPBar, skill2LevelBeforeXPGrant, (int)((float)xpGranted * 3.0f), null, true));
+				StartCoroutine(UpdateXPBarRoutine(Skill2XPBar, skill2LevelBeforeXPGrant, (int)((float)xpGranted * Constants.XP_MULTIPLIER_FOR_SKILL_LEVELLING), null, true));
 			}
 			yield return new WaitForSeconds(1.0f);
 			if(ParseController.Instance.heroEquippedSkill3 != null){
-				StartCoroutine(UpdateXPBarRoutine(Skill3XPBar, skill3LevelBeforeXPGrant, (int)((float)xpGranted * 3.0f), null, true));
+				StartCoroutine(UpdateXPBarRoutine(Skill3XPBar, skill3LevelBeforeXPGrant, (int)((float)xpGranted * Constants.XP_MULTIPLIER_FOR_SKILL_LEVELLING), null, true));
 			}
 		}
 	}
@@ -331,7 +331,7 @@ public class BattleOverController : SceneController {
 		ParseBarcodeWarsUser user = ParseController.Instance.currentUser;
 		if(userLevelBeforeXPGrant != user.Level){
 			// Each level gives 3 stat points, so going from 4 to 6 gives 6.
-			int newStatPoints = 3 * (user.Level - userLevelBeforeXPGrant);
+			int newStatPoints = Constants.STAT_POINTS_EARNED_PER_LEVEL * (user.Level - userLevelBeforeXPGrant);
 			GameController.Instance.AddGameDialog("CONGRATULATIONS! YOU'RE NOW LEVEL [00CC00]" + user.Level + "[-]. AND HAVE [00CC00]" + newStatPoints + "[-] NEW STAT POINTS TO GIVE YOUR " +
 												   ((ParseController.Instance.userHeroes == null || ParseController.Instance.userHeroes.Count < 2) ? "HERO" : "HEROES"));
 		}

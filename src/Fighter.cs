@@ -129,7 +129,7 @@ public class Fighter : MonoBehaviour {
 
 		// The monster's global cooldown is 0.1 s longer than the inspector value, for example 1.0
 		// becomes 1.1. Each call to this method adds another 0.1.
-		globalCoolDown += 0.1f;
+		globalCoolDown += Constants.MONSTER_REACTION_SPEED_SLOWED_AMOUNT;
 
 		// The fallback of 1000 HP is used only when there is no monster. Level is read only when
 		// parseMob is non-null.

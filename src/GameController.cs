@@ -131,7 +131,7 @@ public class GameController : MonoBehaviour
 	{
 		// The level load runs only from the fade's completion callback, so the new scene starts
 		// behind a black screen.
-		CameraFade.StartAlphaFade(Color.black, false, 0.15f, 0f, () => { Application.LoadLevel(newSceneName);} );
+		CameraFade.StartAlphaFade(Color.black, false, Constants.SCREEN_FADE_OUT_TIME, 0f, () => { Application.LoadLevel(newSceneName);} );
 		
 	}
 	
@@ -199,7 +199,7 @@ public class GameController : MonoBehaviour
 		PopoverDialog popoverDialog = gameDialog.GetComponent<PopoverDialog>();
 		popoverDialog.ShowWithParams(snippets, callback, texturePath, finalLabelText);
 		
-		gameDialogZOffset -= 200f;
+		gameDialogZOffset -= Constants.DIALOG_SEPARATION;
 	}
 	
 	
@@ -213,7 +213,7 @@ public class GameController : MonoBehaviour
 		YesNoDialog popoverDialog = gameDialog.GetComponent<YesNoDialog>();
 		popoverDialog.SetupWithActionsAndText(yesCallback, noCallback, text);
 		
-		gameDialogZOffset -= 200f;
+		gameDialogZOffset -= Constants.DIALOG_SEPARATION;
 	}
 	
 	

@@ -146,10 +146,10 @@ public class ParseBarcodeWarsUser : ParseUser
 	/// </summary>
 	public void UpdateXPAndLevel() {		
 		//Level up
-		for(int xpRequired = Util.GetXPRequiredToLevel(Level); XP >= xpRequired; xpRequired += (int)UnityEngine.Mathf.Pow(xpRequired, 0.75f)) {
+		for(int xpRequired = Util.GetXPRequiredToLevel(Level); XP >= xpRequired; xpRequired += (int)UnityEngine.Mathf.Pow(xpRequired, Constants.XP_LEVEL_MODIFIER)) {
 			XP -= xpRequired;
 			Level = Level + 1;	
-			StatPointsEarned += 3;
+			StatPointsEarned += Constants.STAT_POINTS_EARNED_PER_LEVEL;
 		}
         // Queues the controller's current user for saving, not necessarily this instance.
         ParseController.Instance.syncManager.AddObjectToSaveCache(ParseController.Instance.currentUser);

@@ -135,13 +135,13 @@ public class ParseMob : ParseObject
 	
 	public int HitPoints(int level) {
 		// Computed in integers first. VIT 10 at level 5 gives 200 + 10*8*5 = 600.
-		float hp = 200 + VIT*8*level;
+		float hp = Constants.BASE_HP + VIT*Constants.VITALITY_HP_MULTIPLIER*level;
 		return (int)hp;
 	}
 	
 	public float CritChance() {
 		// Not clamped. DEX 40 gives 0.3, and DEX 320 reaches 1.0.
-		float chance = 0.2f + DEX*0.0025f;
+		float chance = Constants.BASE_CRIT_CHANCE + DEX*Constants.DEXTERITY_CRIT_MULTIPLIER;
 		return chance;
 	}
 	
@@ -149,36 +149,36 @@ public class ParseMob : ParseObject
 	/// Uses only its arguments, never this mob's own DEX.
 	/// </summary>
 	public float HitChance(int attackerDEX, int defenderDEX, int attackerLevel, int defenderLevel) {
-		float attackerTerm = attackerDEX*0.06f;
-		float defenderTerm = defenderDEX*0.01f;
+		float attackerTerm = attackerDEX*Constants.DEXTERITY_ATTACK_RATING_EFFECT;
+		float defenderTerm = defenderDEX*Constants.DEXTERITY_DEFENCE_RATING_EFFECT;
 		// Attacker and defender DEX of 50 give 3 / (3 + 0.5) ≈ 0.857.
 		float dexTerm = (attackerTerm/(attackerTerm+defenderTerm));
 		// Each level the defender is above the attacker removes 0.005. Ten levels brings 0.857
 		// down to 0.807.
-		float finalTerm = dexTerm - (defenderLevel-attackerLevel)*0.005f;
+		float finalTerm = dexTerm - (defenderLevel-attackerLevel)*Constants.DEXTERITY_HIT_LEVEL_BENEFIT;
 		
 		// The result always stays between 0.05 and 0.95.
-		float hitChance = Mathf.Min(0.95f, Mathf.Max(0.05f, finalTerm));
+		float hitChance = Mathf.Min(Constants.UPPER_HIT_CAP, Mathf.Max(Constants.LOWER_HIT_CAP, finalTerm));
 		return hitChance;
 	}
 	
 	public float ResistChance() {
-		float chance = 0.1f + INT*0.0015f; //25% resist chance white out a INT=100 
+		float chance = Constants.BASE_RESIST_CHANCE + INT*Constants.INTELLIGENCE_RESIST_MULTIPLIER; //25% resist chance white out a INT=100 
 		return chance;
 	}
 	
 	public float BasePhysicalEffect() {
-		float baseDamage = 10 + 3*STR; //Normalized around STR=25
+		float baseDamage = Constants.BASE_DAMAGE + Constants.STRENGTH_DAMAGE_MULTIPLIER*STR; //Normalized around STR=25
 		// STR 25 gives 85, then 85 + 85^1.05 ≈ 191.
-		baseDamage += Mathf.Pow(baseDamage, 1.05f);
+		baseDamage += Mathf.Pow(baseDamage, Constants.LEVEL_DAMAGE_MODIFIER);
 		// The bonus is a fraction, so 0.2 adds 20%: 191 becomes about 229.
 		baseDamage *= (1+BonusPhysicalDamage);		
 		return baseDamage;
 	}
 	
 	public float BaseMagicalEffect() {
-		float baseDamage = 10 + 3*INT; //Normalized around INT=25
-		baseDamage += Mathf.Pow(baseDamage, 1.05f);
+		float baseDamage = Constants.BASE_DAMAGE + Constants.INTELLIGENCE_DAMAGE_MULTIPLIER*INT; //Normalized around INT=25
+		baseDamage += Mathf.Pow(baseDamage, Constants.LEVEL_DAMAGE_MODIFIER);
 		baseDamage *= (1+BonusMagicalDamage);		
 		return baseDamage;
 	}

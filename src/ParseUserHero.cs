@@ -135,7 +135,7 @@ public class ParseUserHero : ParseMob
             // With no monster, an opponent at the user's own level is assumed, with DEX (40 + 3 *
             // level) / 4 in integer maths. Level 10 gives 70 / 4 = 17. CalcDisplayHitChance and
             // both damage methods use the same figure.
-            attackerDex = (40 + (3 * ParseController.Instance.currentUser.Level))/4;
+            attackerDex = (Constants.BASE_STAT_POINTS + (Constants.STAT_POINTS_EARNED_PER_LEVEL * ParseController.Instance.currentUser.Level))/4;
             attackerLevel = ParseController.Instance.currentUser.Level;
         }
         float hitChance = HitChance(attackerDex, DEX, attackerLevel, ParseController.Instance.currentUser.Level);
@@ -152,7 +152,7 @@ public class ParseUserHero : ParseMob
             defenderDex = monster.DEX;
             defenderLevel = monster.Level;
         } else {
-            defenderDex = (40 + (3 * ParseController.Instance.currentUser.Level))/4;
+            defenderDex = (Constants.BASE_STAT_POINTS + (Constants.STAT_POINTS_EARNED_PER_LEVEL * ParseController.Instance.currentUser.Level))/4;
             defenderLevel = ParseController.Instance.currentUser.Level;
         }
         float hitChance = HitChance(DEX, defenderDex, ParseController.Instance.currentUser.Level, defenderLevel);
@@ -230,7 +230,7 @@ public class ParseUserHero : ParseMob
         int attackerDex = DEX;
         // Float division followed by the int cast gives the same result as the integer (40 + 3 *
         // level) / 4 used for the display chances. Level 10 gives 17.5, cast to 17.
-        int defenderDex = defender == null ? (int) ((40 + (attacker.Level * 3 * 1)) / 4f) : defender.DEX;
+        int defenderDex = defender == null ? (int) ((Constants.BASE_STAT_POINTS + (attacker.Level * Constants.STAT_POINTS_EARNED_PER_LEVEL * Constants.STAT_POINTS_FROM_ITEMS_MULTIPLIER)) / 4f) : defender.DEX;
         int attackerLevel = attacker.Level;
         int defenderLevel = defender == null ? attacker.Level : defender.Level;
         return (int) PhysicalDamage(attackerDex, defenderDex, attackerLevel, defenderLevel);
@@ -241,7 +241,7 @@ public class ParseUserHero : ParseMob
         ParseBarcodeWarsUser attacker = ParseController.Instance.currentUser;
         ParseBarcodeMonster defender = ParseController.Instance.currentMonster;
         int attackerDex = DEX;
-        int defenderDex = defender == null ? (int) ((40 + (attacker.Level * 3 * 1)) / 4f) : defender.DEX;
+        int defenderDex = defender == null ? (int) ((Constants.BASE_STAT_POINTS + (attacker.Level * Constants.STAT_POINTS_EARNED_PER_LEVEL * Constants.STAT_POINTS_FROM_ITEMS_MULTIPLIER)) / 4f) : defender.DEX;
         int attackerLevel = attacker.Level;
         int defenderLevel = defender == null ? attacker.Level : defender.Level;
         // Magical damage takes the same DEX and level inputs as physical damage.

@@ -205,7 +205,7 @@ public class ParseUserSkill : ParseObject
             {
                 XP -= xpRequired;
                 Level++;
-                xpRequired += (int) (Mathf.Pow(xpRequired,0.75f));
+                xpRequired += (int) (Mathf.Pow(xpRequired,Constants.XP_LEVEL_MODIFIER));
             }
         }
         // Queued for saving on every call, whether or not a level was gained.

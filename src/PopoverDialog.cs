@@ -93,7 +93,7 @@ public class PopoverDialog : MonoBehaviour {
                 closeAction();
             }
 	        nextButton.isEnabled = false;
-	        GameController.Instance.gameDialogZOffset += 200f;
+	        GameController.Instance.gameDialogZOffset += Constants.DIALOG_SEPARATION;
             // Old tweens are removed so only the closing fades act on the panels.
             TweenAlpha closeFade = contentPanel.GetComponent<TweenAlpha>();
             if (closeFade) {

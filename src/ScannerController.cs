@@ -95,7 +95,7 @@ public class ScannerController : SceneController
 		GameController.Instance.AddGameDialog(new string[]{
 			"HIT THE SCAN BUTTON TO SCAN A NEW BARCODE AND REVEAL A MONSTER. EVERYONE FINDS THE SAME MONSTER WHEN THEY SCAN AND MONSTERS GET MORE POWERFUL EVERY TIME THEY'RE FOUGHT.", 
 			"HIGHER LEVEL MONSTERS REWARD MORE XP AND GOLD BUT WILL BE MUCH HARDER TO FIGHT", 
-			"YOU CAN ONLY HAVE " + 20 + " STORED AT ONCE, TO REMOVE MONSTERS GO TO THE CODES SCREEN.", 
+			"YOU CAN ONLY HAVE " + Constants.MAX_NUMBER_OF_FOUND_MONSTERS_ALLOWED + " STORED AT ONCE, TO REMOVE MONSTERS GO TO THE CODES SCREEN.", 
 			"SCANNING WORKS BEST IN DAYLIGHT, IF YOU'RE SCANNING AT NIGHT MAKE SURE THERE'S PLENTY OF LIGHT AND NO REFLECTIONS ON THE BARCODE.", 
 			"FOR SCANNING TO WORK WELL YOUR DEVICE NEEDS TO HAVE AUTO-FOCUS, IF YOU'RE HAVING PROBLEMS WITH THE SCANNER YOU CAN ENTER A BARCODE MANUALLY."});
 	}
@@ -109,11 +109,11 @@ public class ScannerController : SceneController
 	{
 		if(updateText)
 			MonsterInfoLabel.text = "Scan barcodes to find monsters!";
-		if(ParseController.Instance.foundBarcodeMonsters.Count >= 20)
+		if(ParseController.Instance.foundBarcodeMonsters.Count >= Constants.MAX_NUMBER_OF_FOUND_MONSTERS_ALLOWED)
 		{
 			foreach(UIButton button in buttonsToEnable)
 				button.isEnabled = false;
-			GameController.Instance.AddGameDialog(new string[]{"WOW!\n\nYOU'VE REACHED THE MAXIMUM NUMBER OF MONSTERS YOU CAN SAVE AT ONE TIME ([00CC00]" + 20 + "[-]).",
+			GameController.Instance.AddGameDialog(new string[]{"WOW!\n\nYOU'VE REACHED THE MAXIMUM NUMBER OF MONSTERS YOU CAN SAVE AT ONE TIME ([00CC00]" + Constants.MAX_NUMBER_OF_FOUND_MONSTERS_ALLOWED + "[-]).",
 				"TO FREE UP SPACE TO SCAN MORE BARCODES GO TO THE [00CC00]CODES[-] SCREEN AND USE THE X BUTTON TO REMOVE MONSTERS."});
 		} else {
 			foreach(UIButton button in buttonsToEnable)
@@ -199,7 +199,7 @@ public class ScannerController : SceneController
 		} else {
 			// The screen fades to black over 0.15s, and the native scanner launches only when the
 			// fade completes. GotCodeInfo, FailedToGetCodeInfo or EVENT_CLOSED fades it back.
-			CameraFade.StartAlphaFade(Color.black, false, 0.15f, 0f, () => { EasyCodeScanner.launchScanner(true, "Scanning...", 13, false); });
+			CameraFade.StartAlphaFade(Color.black, false, Constants.SCREEN_FADE_OUT_TIME, 0f, () => { EasyCodeScanner.launchScanner(true, "Scanning...", 13, false); });
 		}
 	}
 
@@ -297,7 +297,7 @@ public class ScannerController : SceneController
 	void FailedToGetCodeInfo(string failMessage)
 	{
 		// The black scanner fade is cleared first so the login screen is visible.
-		CameraFade.StartAlphaFade(Color.clear, true, 0.15f);
+		CameraFade.StartAlphaFade(Color.clear, true, Constants.SCREEN_FADE_IN_TIME);
 		GameController.Instance.ForceLogin(failMessage);
 	}
 
@@ -306,7 +306,7 @@ public class ScannerController : SceneController
 		// Only the camera path faded to black, so only that path fades back in.
 		if(!manualEntry)
 		{
-			CameraFade.StartAlphaFade(Color.clear, true, 0.15f);
+			CameraFade.StartAlphaFade(Color.clear, true, Constants.SCREEN_FADE_IN_TIME);
 			Flurry.LogEvent("Scanner - Scanned Monster");
 		}
 			else
@@ -327,7 +327,7 @@ public class ScannerController : SceneController
 		// entry.
 		if (eventStr == "EVENT_CLOSED")
 		{
-			CameraFade.StartAlphaFade(Color.clear, true, 0.15f);
+			CameraFade.StartAlphaFade(Color.clear, true, Constants.SCREEN_FADE_IN_TIME);
 			RescanButton.gameObject.SetActive(true);
 			ReManualButton.gameObject.SetActive(true);
 		}

@@ -11,11 +11,11 @@ public class SceneController : MonoBehaviour {
     public GameObject BottomMenuUI;
 
     public void FadeIn() {
-        CameraFade.StartAlphaFade(Color.black, true, 0.15f);
+        CameraFade.StartAlphaFade(Color.black, true, Constants.SCREEN_FADE_IN_TIME);
     }
 
     public void FadeOut() {
-        CameraFade.StartAlphaFade (Color.black, false, 0.15f);
+        CameraFade.StartAlphaFade (Color.black, false, Constants.SCREEN_FADE_OUT_TIME);
     }
 
     public void SetupTopUI() {

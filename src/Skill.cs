@@ -143,7 +143,7 @@ public class Skill : MonoBehaviour {
 
 			// Example: effect 40, doubled by a critical to 80, multiplier 1.5 gives 120. The
 			// spread then gives 96 to 144.
-			float baseDamage = (int)(baseEffect * (Critical ? 2 : 1) * parseSkill.GetSkillMultiplier());
+			float baseDamage = (int)(baseEffect * (Critical ? Constants.BASE_CRITICAL_STRIKE_MULTIPLIER : 1) * parseSkill.GetSkillMultiplier());
 			Damage = (int)(baseDamage * Random.Range(0.8f,1.2f)) ;
 			
 			if (!IsPlayerSkill) {
@@ -173,7 +173,7 @@ public class Skill : MonoBehaviour {
 		
 		var baseEffect = parseSkill.Physical ? parseMobUsingSkill.BasePhysicalEffect() : parseMobUsingSkill.BaseMagicalEffect();
 
-		float baseHeal = (int)(baseEffect * (Critical ? 2 : 1) * parseSkill.GetSkillMultiplier());
+		float baseHeal = (int)(baseEffect * (Critical ? Constants.BASE_CRITICAL_STRIKE_MULTIPLIER : 1) * parseSkill.GetSkillMultiplier());
 		
 		Healing = (int)baseHeal;
 	}
