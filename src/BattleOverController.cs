@@ -85,8 +85,8 @@ public class BattleOverController : SceneController {
 			if(fightingSensei){
 				// A sensei win pays 80% XP and 50% gold, at least 1 each. Example: 7 gold becomes
 				// 3.
-				xpGranted = Mathf.Max(1, (int)((float)xpGranted * 0.8f));
-				goldGranted =  Mathf.Max(1, (int)((float)goldGranted * 0.5f));
+				xpGranted = Mathf.Max(1, (int)(xpGranted * 0.8f));
+				goldGranted =  Mathf.Max(1, (int)(goldGranted * 0.5f));
 			}
 			
 			userHero.Wins++;
@@ -191,7 +191,7 @@ public class BattleOverController : SceneController {
 			if(xpGranted > 0){
 				// Skills earn three times the user's XP. RewardRoutine animates with the same
 				// factor, so the two must match.
-				skill.XP += (int)((float)xpGranted * Constants.XP_MULTIPLIER_FOR_SKILL_LEVELLING);		
+				skill.XP += (int)(xpGranted * Constants.XP_MULTIPLIER_FOR_SKILL_LEVELLING);		
 				skill.UpdateXPAndLevel(ParseController.Instance.currentUser.Level);
 			}
 		}else{
@@ -248,15 +248,15 @@ public class BattleOverController : SceneController {
 			yield return new WaitForSeconds(1.0f);
 
 			if(ParseController.Instance.heroEquippedSkill1 != null){
-				StartCoroutine(UpdateXPBarRoutine(Skill1XPBar, skill1LevelBeforeXPGrant, (int)((float)xpGranted * Constants.XP_MULTIPLIER_FOR_SKILL_LEVELLING), null, true));
+				StartCoroutine(UpdateXPBarRoutine(Skill1XPBar, skill1LevelBeforeXPGrant, (int)(xpGranted * Constants.XP_MULTIPLIER_FOR_SKILL_LEVELLING), null, true));
 			}
 			yield return new WaitForSeconds(1.0f);
 			if(ParseController.Instance.heroEquippedSkill2 != null){
-				StartCoroutine(UpdateXPBarRoutine(Skill2XPBar, skill2LevelBeforeXPGrant, (int)((float)xpGranted * Constants.XP_MULTIPLIER_FOR_SKILL_LEVELLING), null, true));
+				StartCoroutine(UpdateXPBarRoutine(Skill2XPBar, skill2LevelBeforeXPGrant, (int)(xpGranted * Constants.XP_MULTIPLIER_FOR_SKILL_LEVELLING), null, true));
 			}
 			yield return new WaitForSeconds(1.0f);
 			if(ParseController.Instance.heroEquippedSkill3 != null){
-				StartCoroutine(UpdateXPBarRoutine(Skill3XPBar, skill3LevelBeforeXPGrant, (int)((float)xpGranted * Constants.XP_MULTIPLIER_FOR_SKILL_LEVELLING), null, true));
+				StartCoroutine(UpdateXPBarRoutine(Skill3XPBar, skill3LevelBeforeXPGrant, (int)(xpGranted * Constants.XP_MULTIPLIER_FOR_SKILL_LEVELLING), null, true));
 			}
 		}
 	}

@@ -104,7 +104,7 @@ public class HeroSelectController : SceneController {
 		if (voxelator.SourceImage == null || voxelator.SourceImage.name != assetName)
 		{
 			voxelator.CleanReset();
-			voxelator.SourceImage 		= (Texture2D)Resources.Load("Images/" + directory + "/" + assetName) as Texture2D;
+			voxelator.SourceImage 		= (Texture2D)Resources.Load("Images/" + directory + "/" + assetName);
 			voxelator.Voxelate();
 			voxelator.transform.localRotation = Quaternion.identity;
 			

@@ -21,7 +21,7 @@ public class HitLabelController : MonoBehaviour {
 
 	public void SetupWithSkill(Skill s, Fighter f, int randomXOffset, int randomYOffset) {
 		// Integer maths gives 98 * 140 / 98 = 140 for a critical and 98 otherwise.
-		int scale = s.Critical ? (int)98 * 140 / 98 : (int)98;
+		int scale = s.Critical ? 98 * 140 / 98 : 98;
 		label.transform.localScale = new Vector3(scale,scale,scale);
 		label.transform.localPosition += new Vector3(randomXOffset,randomYOffset,0);
 

@@ -1,6 +1,5 @@
 using System;
 using System.Text.RegularExpressions;
-using System.Threading.Tasks;
 using UnityEngine;
 using Parse;
 
@@ -323,7 +322,7 @@ public class LoginController : SceneController
 
     public void ResetButtonPressed()
     {
-        ParseUser.RequestPasswordResetAsync(emailInput.text).ContinueWith(new Action<Task>(t =>
+        ParseUser.RequestPasswordResetAsync(emailInput.text).ContinueWith(t =>
         {
             if (t.IsFaulted || t.IsCanceled)
             {
@@ -354,7 +353,7 @@ public class LoginController : SceneController
                     CancelButtonPressed();
                 });
             }
-        }));
+        });
     }
 
     public void CreateButtonPressed()
@@ -371,7 +370,7 @@ public class LoginController : SceneController
         newUser.Level = 1;
 
         infoText.text = "Creating new User.";
-        newUser.SignUpAsync().ContinueWith(new Action<Task>(t => 
+        newUser.SignUpAsync().ContinueWith(t => 
         { 
             if (t.IsFaulted)
             {
@@ -401,7 +400,7 @@ public class LoginController : SceneController
                     Login();
 				});
 			}
-		}));
+		});
     }
 
     public void CancelButtonPressed()

@@ -117,7 +117,7 @@ public class ProgressBar : MonoBehaviour
     private void UpdateBarsImmediately(){
         if (_totalValue != 0){
             // Truncated to whole units. Example: 37/100 of 498 gives 184.26, stored as 184.
-            float w = (int)(((float)_currentValue / (float)_totalValue) * BackgroundBar.transform.localScale.x);
+            float w = (int)(((float)_currentValue / _totalValue) * BackgroundBar.transform.localScale.x);
             CurrentBar.transform.localScale = new Vector3(w, BackgroundBar.transform.localScale.y, BackgroundBar.transform.localScale.z);
             DeltaBar.transform.localScale = new Vector3(w, BackgroundBar.transform.localScale.y, BackgroundBar.transform.localScale.z);
             
@@ -152,7 +152,7 @@ public class ProgressBar : MonoBehaviour
                                                     "easetype", iTween.EaseType.easeOutQuad));
 
         // Both bars tween to this same width. Only their durations differ.
-        float w = (int)(((float)newValue / (float)_totalValue) * BackgroundBar.transform.localScale.x);
+        float w = (int)(((float)newValue / _totalValue) * BackgroundBar.transform.localScale.x);
         
         DeltaBarTweenColor.Reset();
         DeltaBarTweenColor.enabled = true;

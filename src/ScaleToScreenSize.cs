@@ -43,7 +43,7 @@ public class ScaleToScreenSize : MonoBehaviour
         Vector3 newScale = transform.localScale;
         if (snapToWidth)
         {
-            newScale = new Vector3((float)Screen.width, newScale.y, newScale.z);
+            newScale = new Vector3(Screen.width, newScale.y, newScale.z);
         }
 
         if (snapToHeight)

@@ -180,19 +180,19 @@ public class Skill : MonoBehaviour {
 	
 	public void AnimateHitLabel() {
 		// With int arguments, the maximum is excluded, giving -50..49 and -20..19.
-		int randomXOffset = (int)Random.Range(-50,50);
-		int randomYOffset = (int)Random.Range(-20,20);
+		int randomXOffset = Random.Range(-50,50);
+		int randomYOffset = Random.Range(-20,20);
 
-		GameObject hitLabelObject = (GameObject)NGUITools.AddChild(NGUIParentForHitLabel, hitLabelPrefab);
+		GameObject hitLabelObject = NGUITools.AddChild(NGUIParentForHitLabel, hitLabelPrefab);
 		
-		HitLabelController h = (HitLabelController)hitLabelObject.GetComponent<HitLabelController>();
+		HitLabelController h = hitLabelObject.GetComponent<HitLabelController>();
 		
 		h.SetupWithSkill(this,SkillOwner,randomXOffset,randomYOffset);
 		
 		// Both labels use the same offsets, so the skill name stays tied to its number.
-		GameObject skillNameLabelObject = (GameObject)NGUITools.AddChild(NGUIParentForHitLabel, skillNameLabelPrefab);
+		GameObject skillNameLabelObject = NGUITools.AddChild(NGUIParentForHitLabel, skillNameLabelPrefab);
 		
-		SkillNameLabelController s = (SkillNameLabelController)skillNameLabelObject.GetComponent<SkillNameLabelController>();
+		SkillNameLabelController s = skillNameLabelObject.GetComponent<SkillNameLabelController>();
 		
 		s.SetupWithSkill(this,randomXOffset,randomYOffset);
 		

@@ -202,9 +202,7 @@ public class SplashController : SceneController {
 						}else{
 								Loom.QueueOnMainThread(()=>{
 										Debug.Log("logged in");
-										var task = t;
-										var user = task.Result;
-										ParseBarcodeWarsUser newCurrentUser = (ParseBarcodeWarsUser) user;
+										ParseBarcodeWarsUser newCurrentUser = (ParseBarcodeWarsUser) t.Result;
 										ParseController.Instance.currentUser = newCurrentUser;
 										// The cached copy is merged before Sessions is incremented
 										// and the user is queued to save.

@@ -245,7 +245,7 @@ public class UserHeroSkillsPanelController : SlidePanelController {
 			
 				if (child.gameObject == selected.transform.parent.gameObject)
 				{
-					skill = availableSkills[counter] as ParseUserSkill;
+					skill = availableSkills[counter];
 					
 					// With no slot chosen, the tap only previews the skill and the hero is
 					// unchanged.
