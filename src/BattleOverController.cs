@@ -102,8 +102,8 @@ public class BattleOverController : SceneController {
 		
 		// The requirement and XP are read before the grant, so the user bar starts from the
 		// pre-grant level.
-		int uxp = Util.GetXPRequiredToLevel(user.Level);
-		int uox = user.XP;
+		int userXPRequired = Util.GetXPRequiredToLevel(user.Level);
+		int userXPBeforeGrant = user.XP;
 		
 		userLevelBeforeXPGrant = user.Level;
 		user.XP += xpGranted;
@@ -123,8 +123,8 @@ public class BattleOverController : SceneController {
 			StartCoroutine(ParseController.Instance.LoadUserSkills(InitSkillButtons));
 		}
 
-		UserXPBar.TotalValue = uxp;
-		UserXPBar.StartingValue = uox;
+		UserXPBar.TotalValue = userXPRequired;
+		UserXPBar.StartingValue = userXPBeforeGrant;
 			
 		UserLevelLabel.text = "LEVEL " + userLevelBeforeXPGrant;
 		

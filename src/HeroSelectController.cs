@@ -20,11 +20,11 @@ public class HeroSelectController : SceneController {
 		
 		// The cast requires the assigned panel to be a UserHeroesPanelController. Battle, stats
 		// and skills stay off until a hero is shown.
-		UserHeroesPanelController x = (UserHeroesPanelController)userHeroesPanelController;
-		x.monsterTexture.gameObject.SetActive(false);
-		x.battleButton.gameObject.SetActive(false);
-		x.StatsButton.isEnabled = false;
-		x.SkillsButton.isEnabled = false;
+		UserHeroesPanelController userHeroesPanel = (UserHeroesPanelController)userHeroesPanelController;
+		userHeroesPanel.monsterTexture.gameObject.SetActive(false);
+		userHeroesPanel.battleButton.gameObject.SetActive(false);
+		userHeroesPanel.StatsButton.isEnabled = false;
+		userHeroesPanel.SkillsButton.isEnabled = false;
 		
 		
 		SetupTopUI();

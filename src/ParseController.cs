@@ -297,8 +297,8 @@ public class ParseController : MonoBehaviour {
 	public IEnumerator LoadBaseSkills(System.Action callback = null){
 		
 		if(baseSkills == null){
-			ParseQuery<ParseBaseSkill> heroQuery = new ParseQuery<ParseBaseSkill>("BaseSkill");
-			heroQuery.FindAsync().ContinueWith(t => {
+			ParseQuery<ParseBaseSkill> skillQuery = new ParseQuery<ParseBaseSkill>("BaseSkill");
+			skillQuery.FindAsync().ContinueWith(t => {
 				if (t.IsFaulted) {
 					GameController.ShowErrorFromParseTask (t, "FETCH BASE SKILLS ERROR:");
 				} else {

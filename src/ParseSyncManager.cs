@@ -205,15 +205,15 @@ public class ParseSyncManager : MonoBehaviour {
 	}
 
 	public void DecreaseSyncTimer(){
-		float changeScale = CryptoPlayerPrefs.GetFloat("SERVER_SYNC_DELAY_OFFSET", kSyncDelay);
-		if(changeScale <= 0){
-			changeScale = kSyncDelay;
+		float syncDelay = CryptoPlayerPrefs.GetFloat("SERVER_SYNC_DELAY_OFFSET", kSyncDelay);
+		if(syncDelay <= 0){
+			syncDelay = kSyncDelay;
 		} else {
-			changeScale -= kOffsetSyncTime;
+			syncDelay -= kOffsetSyncTime;
 		}
-		CryptoPlayerPrefs.SetFloat("SERVER_SYNC_DELAY_OFFSET", changeScale);
+		CryptoPlayerPrefs.SetFloat("SERVER_SYNC_DELAY_OFFSET", syncDelay);
 
-		Debug.Log ("SYNC timer now: " + changeScale);
+		Debug.Log ("SYNC timer now: " + syncDelay);
 	}
 
 	public void CheckRemoveSavedObject(ParseObject obj){

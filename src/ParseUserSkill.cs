@@ -242,30 +242,30 @@ public class ParseUserSkill : ParseObject
     /// </summary>
     float GetAverageSkillDamage()
     {
-        float min;
+        float average;
         ParseUserHero hero = ParseController.Instance.currentUserHero;
         if(Physical)
         {
-            min = (hero.HeroPhysicalDamage() * GetSkillMultiplier());
+            average = (hero.HeroPhysicalDamage() * GetSkillMultiplier());
         } else {
-            min = (hero.HeroMagicalDamage() * GetSkillMultiplier());
+            average = (hero.HeroMagicalDamage() * GetSkillMultiplier());
         }
-        return min;
+        return average;
     }
     /// <summary>
     /// Same scaling as GetAverageSkillDamage, but applied to the hero's base effect values.
     /// </summary>
     float GetAverageSkillHealing()
     {
-        float min;
+        float average;
         ParseUserHero hero = ParseController.Instance.currentUserHero;
         if(Physical)
         {
-            min = (hero.BasePhysicalEffect() * GetSkillMultiplier());
+            average = (hero.BasePhysicalEffect() * GetSkillMultiplier());
         } else {
-            min = (hero.BaseMagicalEffect() * GetSkillMultiplier());
+            average = (hero.BaseMagicalEffect() * GetSkillMultiplier());
         }
-        return min;
+        return average;
     }
 
     /// <summary>

@@ -9,7 +9,7 @@ using Object = System.Object;
 [RequireComponent(typeof(AudioSource))]
 public class SoundController : MonoBehaviour
 {
-    private const float kFadeTime = 0.5f;
+    private const float kFadeRate = 0.5f;
 
     private float _targetMusicVolume;
     private float _sfxVolume;
@@ -64,17 +64,17 @@ public class SoundController : MonoBehaviour
 
     void Update()
     {
-        // Despite its name, kFadeTime is a rate in volume per second: 0 to 0.5 takes one second.
+        // kFadeRate is in volume per second: 0 to 0.5 takes one second.
         // The 0.01 dead band stops jitter around the target.
         float volumeDiffernece = _targetMusicVolume - SoundController.instance.audio.volume;
 
         if (volumeDiffernece > 0.01f)
         {
-            SoundController.instance.audio.volume += Time.deltaTime * kFadeTime;
+            SoundController.instance.audio.volume += Time.deltaTime * kFadeRate;
         }
         else if (volumeDiffernece < -0.01f)
         {
-            SoundController.instance.audio.volume -= Time.deltaTime * kFadeTime;
+            SoundController.instance.audio.volume -= Time.deltaTime * kFadeRate;
         }
     }
 
